@@ -21,13 +21,13 @@ namespace CalriVia
             Type t = typeof(T);
             int res = (int)Convert.ChangeType(first, typeof(int));
             if (end <= 0)
-                end = buf.Length;
+                end = buf.Length - 1;
             if (begin <= 0)
                 begin = 0;
             if (begin >= buf.Length)
                 return first;
             if (t.IsPrimitive)
-                for (i = begin; i < end; i++)
+                for (i = begin; i <= end; i++)
                     res = res ^ (int)Convert.ChangeType(buf[i], typeof(int));
             result = (T)Convert.ChangeType(res, t);
             return result;
@@ -41,7 +41,7 @@ namespace CalriVia
         /// <returns>返回一个类型T的结果</returns>
         public T Bcc(ref T[] buf, int size)
         {
-            T first = (T)Convert.ChangeType(-1, typeof(int));
+            T first = (T)Convert.ChangeType(0xff, typeof(T));
             return (Bcc(ref buf, first, 0, size - 1));
         }
 

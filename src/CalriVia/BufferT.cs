@@ -1383,9 +1383,8 @@ namespace CalriVia{
 		}
 		public void ReducedNull(){
 			while(bufIndex > 0){
-				// Reads one slot past the last element, so the last element itself is never
-				// examined.
-				if(toInt32(buf[bufIndex])!=0)
+				// Drops trailing zero elements, the last element first.
+				if(toInt32(buf[bufIndex-1])!=0)
 					break;
 				bufIndex--;
 			}

@@ -193,24 +193,25 @@ namespace CalriVia {
                 if ( s.Length>0 ) {
                     hValue = 0;
                     int n = 0;
-                    for ( int i = 0; i < s.Length ; i++ ) {
-                        int c = s[i];
-                        // A value is only emitted at a space or another non-hex char, so the last
-                        // digits are dropped unless the text ends in a separator. The counter n is
-                        // never incremented, so the else branch for long runs never runs and each
-                        // value keeps only the low 8 bits after From.
-                        if ( c==' ' || !IsHexDigit( c ) ) {
-                            // 16 進数 2桁 3桁 で 8 ビット
+                    for ( int i = 0; i <= s.Length ; i++ ) {
+                        // A value is emitted at a space or another non-hex char; the end of the
+                        // text ends the last value in the same way. n counts the digits of the
+                        // value.
+                        int c = i < s.Length ? s[i] : ' ';
+                        if ( ( c==' ' || !IsHexDigit( c ) ) && ( i < s.Length || n > 0 ) ) {
+                            // 16 進数 2桁までで 8 ビット、3桁 4桁 で 16 ビット
                             if ( n<= 2 )
                                 tv[j++] = From(hValue);
                             else {
                                 tv[j++] = From(hValue>>8);
-                                tv[j++] = From(hValue);
+                                tv[j++] = From(hValue & 0xff);
                             }
                             // hValue を初期化
                             hValue = 0;
                             n = 0;
                         }
+                        else
+                            n++;
                     }
                 }
             }

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using CalriVia.ConvertString;
 
 namespace CalriVia.IniFileName
 {
@@ -103,7 +102,8 @@ namespace CalriVia.IniFileName
                             str2 = System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase;
                             if (str2.ToUpper().IndexOf("FILE:///") == 0)
                             {
-                                str2 = str2.Remove(0, 8);	//変な文字列が前についていたら、消しちゃいます。
+                                // "file:///C:/..." on Windows, "file:///home/..." elsewhere, where the path keeps its '/'.
+                                str2 = str2.Remove(0, System.IO.Path.DirectorySeparatorChar == '/' ? 7 : 8);	//変な文字列が前についていたら、消しちゃいます。
                             }
                             str3 = System.IO.Path.GetDirectoryName(str2) + "\\";	//ファイル名を抜き取る。ファイルは忘れて。
                             bufName.Insert(i, str3);	//%App%コマンド文字列の位置に挿入する。
@@ -136,13 +136,15 @@ namespace CalriVia.IniFileName
             if (this.securityFlag)
             {
                 //暗号化されているから解除する。
-                BufferT<char> crmBuf = new BufferT<char>();
+                // The encrypted bytes are read into a byte buffer, so they reach Decrypt unchanged;
+                // a missing or empty file gives an empty buffer.
+                BufferT<byte> crmBuf = new BufferT<byte>();
                 crmBuf.ReadFromFile(fileName);
                 MemoryOper oper = new MemoryOper();	//暗号解読クラスを作る
                 // ClearValue creates buf on first use, so it has to run before buf.Clear().
                 this.ClearValue();	//値をクリアする。
                 this.buf.Clear();		//まず、バッファを空っぽにする
-                this.buf.Append(oper.Decrypt(crmBuf.ToByte()));
+                if (crmBuf.Length > 0) this.buf.Append(oper.Decrypt(crmBuf.ToByte()));
             }
             else
             {
@@ -418,9 +420,10 @@ namespace CalriVia.IniFileName
             this.identBegin = this.identEnd = this.index;
             while (!this.eofSection())
             {
-                // Only the key's length is compared. The key "a" also matches a row starting
-                // "ab=", and the first matching row wins. Ident must not be empty.
-                if (Ident[0] == this.buf[this.index] && this.Compare(this.index, ref Ident))
+                // The key must be followed by '=', a space or the end of the row, so the key "a"
+                // does not match a row starting "ab=". Ident must not be empty.
+                if (Ident[0] == this.buf[this.index] && this.Compare(this.index, ref Ident)
+                    && "= \r\n\0".IndexOf(this.buf[this.index + Ident.Length]) >= 0)
                 {
                     //字句を発見できたのでtrueを帰す
                     //indexはキーの先頭になっている

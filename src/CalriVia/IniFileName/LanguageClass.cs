@@ -231,7 +231,7 @@ namespace CalriVia.IniFileName
         /// <returns></returns>
         public int DefaultFileSet(string section, string filename)
         {
-            // num is never incremented, so this method returns 0 whatever it writes.
+            // Returns the number of rows written.
             int num = 0;
             IniFileName IniFile = new IniFileName(filename);
 
@@ -240,6 +240,7 @@ namespace CalriVia.IniFileName
             foreach (LanguageRowStruct a in LanguageText)
             {
                 IniFile.Write(section, a.key, a.defa);
+                num++;
             }
 
             // Writes are only staged until Update is called, so Update must come after the loop.
@@ -257,7 +258,7 @@ namespace CalriVia.IniFileName
         /// <returns></returns>
         public int AlternateFileSet(string section, string filename)
         {
-            // As in DefaultFileSet, the returned count stays 0.
+            // As in DefaultFileSet, returns the number of rows written.
             int num = 0;
             IniFileName IniFile = new IniFileName(filename);
 
@@ -266,6 +267,7 @@ namespace CalriVia.IniFileName
             foreach (LanguageRowStruct a in LanguageText)
             {
                 IniFile.Write(section, a.key, a.alternate);
+                num++;
             }
 
             IniFile.Update();

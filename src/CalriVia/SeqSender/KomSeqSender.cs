@@ -151,6 +151,7 @@ namespace CalriVia.SeqSender
                 s = "08 " + s;
                 return od = order.ERROR;
             };
+            restore();     // pierwszy znak nazwy czytany jest ponownie w pętli poniżej
 
             // Letters, digits and '_' make up a name; the first character that is none of these is
             // pushed back with restore().
@@ -259,9 +260,8 @@ namespace CalriVia.SeqSender
                 s = "04 " + s;
                 return this.od = order.ERROR;
             }
+            restore();     // pierwsza cyfra czytana jest ponownie w pętli poniżej
 
-            // get() has already read the first digit before calling here, so s starts empty and
-            // that digit is not included.
             do
                 if (Char.IsDigit(getChar()))
                 {
@@ -350,7 +350,7 @@ namespace CalriVia.SeqSender
         public order get(out string s)
         {   // Glowna metoda odczytu znaku formy pliku wejściowego
 
-            getChar();
+            do getChar(); while (Char.IsWhiteSpace(ch));    // odstępy między symbolami są pomijane
             s = "";
 
             // EOF is returned without being stored in od, so od keeps the previous token type.
@@ -407,6 +407,8 @@ namespace CalriVia.SeqSender
                     return this.od = getBlock(out s);
 
             }
+            // The first letter or digit is pushed back, so that getName and getValue read it.
+            if (Char.IsLetterOrDigit(ch)) restore();
             if (Char.IsLetter(ch))
                 return this.od = getName(out s);   // OK
 
@@ -709,7 +711,8 @@ namespace CalriVia.SeqSender
         }
 
         /// <summary>
-        /// Reads only one token per call; it does not loop over the buffer.
+        /// Reads one token and calls itself for the next one, until the end of the script or an
+        /// error.
         /// </summary>
         private void Doing()
         {   // Rozwinięcie w metodę
@@ -741,6 +744,7 @@ namespace CalriVia.SeqSender
 
                 case order.BIBLIO:
                     s += biblioExecute(st);
+                    if (s.Length > 0) o = order.LITERAL;    // wysyłane na końcu skryptu
                     break;
                 case order.VALUE_SYMBOL:   // Rozpoznanie symbolu zmiennej
                     s += getSymbolValue(st);
@@ -757,13 +761,11 @@ namespace CalriVia.SeqSender
                                 return;
                             }
                             // The SEQ body is text up to "END". par starts as LITERAL with that
-                            // text, so par.s is the raw body and is sent unexpanded.
+                            // text, so par.s is the raw body and is sent unexpanded, once.
                             SeqSender par = new SeqSender(st, ot, this);
                             if (par.o == order.LITERAL)
                             {
                                 Sending(par.s);
-                                this.o = order.LITERAL;
-                                this.s = par.s;
                             }
                             break;
                         case "CALL":
@@ -838,7 +840,7 @@ namespace CalriVia.SeqSender
                 case order.END:
                     return;
             }
-            return;
+            if (ot != order.EOF && ot != order.NONE) Doing();
         }
     }
     // --------------------------------- Sekwenser wersja druga ----------------------
@@ -948,6 +950,7 @@ namespace CalriVia.SeqSender
 
             if (index < buf.Length) return buf[index++];
 
+            index = buf.Length + 1;     // RestoreChar wraca wtedy na koniec bufora
             return '\x0';
         }
 
@@ -1087,8 +1090,8 @@ namespace CalriVia.SeqSender
             {
                 case eventSymbol.BIBLIO:
                     do { ch = GetChar(); } while (isAlpha(ch) || isDigit(ch));
-                    if (ch == '>')
-                        return ExecuteBiblio(buf.Substring(beg, index - beg), out s);
+                    if (ch == '>')     // beg wskazuje '<', nazwa leży między '<' a '>'
+                        return ExecuteBiblio(buf.Substring(beg + 1, index - beg - 2), out s);
                     s = ""; return eventSymbol.ERROR;
                 case eventSymbol.LITERAL:
                     do
@@ -1115,11 +1118,12 @@ namespace CalriVia.SeqSender
 
                     } while (true);
                     s = buf.Substring(beg, index - beg);
-                    // The block is parsed by a fresh instance with its own empty symbol table, so
-                    // names from outside are not visible in it.
-                    br = new SeqSenderClass(buf.Substring(beg, index - beg));
+                    // The block's inside, without its braces, is parsed by a fresh instance with its
+                    // own empty symbol table, so names from outside are not visible in it. A block
+                    // that reads to its end counts as BLOCK.
+                    br = new SeqSenderClass(buf.Substring(beg + 1, index - beg - 2));
                     s = br.executeString;
-                    return br.executeSymbol;
+                    return br.executeSymbol == eventSymbol.EOF ? eventSymbol.BLOCK : br.executeSymbol;
                 case eventSymbol.NAME:
                     do
                     {
@@ -1144,7 +1148,7 @@ namespace CalriVia.SeqSender
                 {
                     // A hex prefix is allowed only when '0' is the single character read so far,
                     // as in "0x".
-                    if (index - beg == 1)
+                    if (index - beg == 2)
                         if (buf[beg] == '0')
                         {
                             symbol = eventSymbol.VALUE_HEX; continue;
@@ -1175,10 +1179,16 @@ namespace CalriVia.SeqSender
         private void Execute()
         {   // Przepisanie bufora wyjścia do wyniku
 
-            // Only the output buffer is copied out; the script is not tokenised here, so
-            // executeString holds just what executeBuf already has.
+            // The script is read symbol by symbol until END, EOF or ERROR. Literals, numbers and
+            // blocks go to executeBuf; names add nothing.
+            string s;
+            do
+            {
+                executeSymbol = GetSymbol(out s);
+                if (executeSymbol != eventSymbol.NAME && executeSymbol != eventSymbol.ERROR)
+                    executeBuf.Append(s);
+            } while (executeSymbol != eventSymbol.END && executeSymbol != eventSymbol.EOF && executeSymbol != eventSymbol.ERROR);
             executeString = executeBuf.ToString();
-            executeSymbol = eventSymbol.LITERAL;
         }   // Wyników nie zwracamy wykorzystujemy pole obiektu
     };
 

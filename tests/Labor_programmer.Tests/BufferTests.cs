@@ -1,0 +1,77 @@
+using CalriVia;
+using Xunit;
+
+public class BufferTests
+{
+    [Fact]
+    public void ModbusRequestCarriesCrcLowByteFirstAndReplyIsChecked()
+    {
+        var request = new BufferT<byte>();
+        request.PutModbusQuestion(127, 4, 0xFFEF, 16);
+        Assert.Equal(new byte[] { 0x7F, 0x04, 0xFF, 0xEF, 0x00, 0x10, 0xFA, 0x39 }, request.Bytes);
+
+        byte[] reply = { 0x01, 0x03, 0x02, 0x00, 0x2A, 0, 0 };
+        var frame = new BufferT<byte>(reply, 5);
+        frame.PutCrc16();
+        var changed = new BufferT<byte>(frame.Bytes);
+        changed[4] = 0x2B;
+
+        Assert.True(frame.VerifyCrc16());
+        Assert.Equal(new byte[] { 0x01, 0x03, 0x02, 0x00, 0x2A }, frame.Bytes);
+        Assert.False(changed.VerifyCrc16());
+        Assert.Equal(7, changed.Length);
+    }
+
+    [Fact]
+    public void BccCoversTheEndIndexAndVerifiesWhatPutBccAppends()
+    {
+        byte[] data = { 1, 2, 3 };
+        Assert.Equal(0, new BCC<byte>(ref data, 0, 0, 2).result);
+        Assert.Equal(0xff, new BCC<byte>(ref data, 3).result);
+
+        var frame = new BufferT<byte>(new byte[] { 0x10, 0x20, 0x30 });
+        frame.PutBcc();
+        Assert.Equal(0xff ^ 0x10 ^ 0x20 ^ 0x30, frame[3]);
+        Assert.True(frame.VerifyBcc());
+        Assert.Equal(3, frame.Length);
+    }
+
+    [Fact]
+    public void ReducedNullDropsTrailingZerosOnly()
+    {
+        var b = new BufferT<byte>(new byte[] { (byte)'A', (byte)'B', 0, 0 });
+        b.ReducedNull();
+        Assert.Equal("AB", b.ToString());
+    }
+
+    [Fact]
+    public void FromHexReadsTheLastValueAndSplitsFourDigits()
+    {
+        Assert.Equal(new byte[] { 0x0A, 0xFF }, ToHex<byte>.FromHex("0A FF"));
+        Assert.Equal(new byte[] { 0x12, 0x34, 0x0A }, ToHex<byte>.FromHex("1234 A "));
+        Assert.Equal(new byte[] { 0 }, ToHex<byte>.FromHex(""));
+    }
+
+    [Fact]
+    public void NumbersConvertFromTextInDecimalHexAndFloat()
+    {
+        var v = new ContainerValue();
+        v.int16String = "-1";
+        Assert.Equal("FFFF", v.ToHString());
+        v.uint16HString = "1f";
+        Assert.Equal(31, v.uint16Value);
+        v.floatString = "21.5";
+        Assert.Equal(21.5f, v.floatValue);
+        Assert.Equal("41AC0000", v.ToHString());
+        v.int32String = "x";
+        Assert.False(v.result);
+
+        string s = "3.25V";
+        Assert.Equal(3.25, BufferT<char>.ToDouble(ref s));
+        Assert.Equal("V", s);
+        Assert.Equal(0x1F, BufferT<char>.ToHInteger("0x1F"));
+        Assert.Equal(-42, BufferT<char>.ToInteger(" -42"));
+        Assert.True(BufferT<char>.IsHInteger("0x0010"));
+        Assert.False(BufferT<char>.IsInteger("12a"));
+    }
+}

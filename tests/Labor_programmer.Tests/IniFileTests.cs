@@ -1,0 +1,120 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Windows.Forms;
+using CalriVia.IniFileName;
+using Xunit;
+
+public class IniFileTests : IDisposable
+{
+    private readonly string dir = Path.Combine(Path.GetTempPath(), "ini-" + Guid.NewGuid().ToString("N"));
+
+    public IniFileTests() { Directory.CreateDirectory(dir); }
+    public void Dispose() { Directory.Delete(dir, true); }
+
+    private string File(string name) { return Path.Combine(dir, name); }
+
+    [Fact]
+    public void IniWrittenInUtf8IsReadBack()
+    {
+        var ini = new IniFileName(File("a.ini"));
+        ini.Write("Port", "name", "Zażółć gęślą jaźń");
+        ini.Write("Port", "speed", 9600);
+        ini.Update();
+
+        var back = new IniFileName(File("a.ini"));
+        Assert.Equal("Zażółć gęślą jaźń", back.ReadString("Port", "name"));
+        Assert.Equal(9600, back.ReadInteger("Port", "speed", 0));
+        Assert.Equal(7, back.ReadInteger("Other", "speed", 7));
+    }
+
+    [Fact]
+    public void IniInWindows1250IsRead()
+    {
+        System.IO.File.WriteAllBytes(File("pl.ini"), Encoding.GetEncoding(1250).GetBytes("[S]\r\nname=Źdźbło łąki ŻÓŁW\r\n"));
+        Assert.Equal("Źdźbło łąki ŻÓŁW", new IniFileName(File("pl.ini")).ReadString("S", "name"));
+    }
+
+    [Fact]
+    public void SecuredIniIsEncryptedOnDiskAndReadBack()
+    {
+        var ini = new IniFileName("%security%" + File("s.ini"));
+        ini.Write("Key", "value", "secret text");
+        ini.Update();
+
+        Assert.DoesNotContain("secret", System.IO.File.ReadAllText(File("s.ini"), Encoding.GetEncoding(1250)));
+        Assert.Equal("secret text", new IniFileName("%security%" + File("s.ini")).ReadString("Key", "value"));
+    }
+
+    [Fact]
+    public void KeyIsNotFoundByItsFirstLetters()
+    {
+        System.IO.File.WriteAllText(File("k.ini"), "[S]\r\nab=2\r\na=1\r\ntitle1=x\r\ntitle=Main\r\n");
+        var ini = new IniFileName(File("k.ini"));
+        Assert.Equal("1", ini.ReadString("S", "a"));
+        Assert.Equal("Main", ini.ReadString("S", "title"));
+        Assert.Equal("2", ini.ReadString("S", "ab"));
+        Assert.Equal("", ini.ReadString("S", "t"));
+    }
+
+    [Fact]
+    public void LanguageTableIsWrittenTranslatedAndReadBack()
+    {
+        var form = new Form { Name = "Test" };
+        var l = new LanguageClass();
+        l.Append("hello", "Hello");
+        l.Append("help", "First line");
+        l.Append("help$1", "Second line");
+        Assert.Equal(3, l.LanguageDefaultFileSet(form, File("p.lng")));
+
+        string text = System.IO.File.ReadAllText(File("p.lng"));
+        Assert.Contains("[TEST]", text);
+        System.IO.File.WriteAllText(File("p.lng"), text.Replace("=Hello", "=Dzień dobry").Replace("=Second line", "=Druga linia"));
+
+        Assert.Equal(3, l.LanguageSet(form, File("p.lng")));
+        Assert.Equal("Dzień dobry", l["hello"]);
+        Assert.Equal("First line\r\nDruga linia", l["help"]);
+        Assert.Equal(3, l.LanguageAlternateFileSet(form, File("q.lng")));
+    }
+
+    private static Form Settings(string text, string choice, bool check)
+    {
+        var f = new Form { Name = "Settings" };
+        f.Controls.Add(new TextBox { Name = "textBox1", Text = text });
+        var combo = new ComboBox { Name = "comboBox1" };
+        combo.Items.AddRange(new object[] { "9600", "19200" });
+        combo.Text = choice;
+        f.Controls.Add(combo);
+        f.Controls.Add(new CheckBox { Name = "checkBox1", Checked = check });
+        return f;
+    }
+
+    [Fact]
+    public void FormValuesAreSavedAndLoadedIntoAnotherForm()
+    {
+        new formValues(File("v.cfg")).Saving(Settings("127", "19200", true));
+
+        Form other = Settings("", "9600", false);
+        new formValues(File("v.cfg")).Loading(other);
+        Assert.Equal("127", other.Controls["textBox1"].Text);
+        Assert.Equal("19200", other.Controls["comboBox1"].Text);
+        Assert.True(((CheckBox)other.Controls["checkBox1"]).Checked);
+    }
+
+    [Fact]
+    public void FormLanguageSavesCaptionsAndLoadsThem()
+    {
+        var f = new Form { Name = "Main" };
+        f.Controls.Add(new Label { Name = "label1", Text = "Port" });
+        f.Controls.Add(new CheckBox { Name = "checkBox1", Text = "true" });
+        Form g = f;
+        var captions = new formLanguage(File("c.ini"));
+        captions.Saving(ref g);
+
+        var other = new Form { Name = "Main" };
+        other.Controls.Add(new CheckBox { Name = "checkBox1" });
+        Form h = other;
+        captions.LoadingValues(ref h);
+        Assert.True(((CheckBox)other.Controls["checkBox1"]).Checked);
+    }
+}
