@@ -20,7 +20,7 @@ namespace CalriVia
                                               
             Type t = typeof(T);
             int res = (int)Convert.ChangeType(first, typeof(int));
-            if (end <= 0)
+            if (end < 0)
                 end = buf.Length - 1;
             if (begin <= 0)
                 begin = 0;

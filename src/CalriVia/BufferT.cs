@@ -1505,7 +1505,7 @@ namespace CalriVia{
 			char[] result =new char[quantity] ;
 			// Two hex characters per byte, reading stops at the end of the data. Example: 0x12
 			// 0x34 gives "1234".
-			for(i =0; i < quantity && i+index <bufIndex; ){
+			for(i =0; i < quantity && index <bufIndex; ){
 				cp =toInt32(buf[index++]);
 				result[i++] = hexTab[ (cp>>4)&0xf];
 				result[i++] = hexTab[cp&0xf];
@@ -1573,13 +1573,13 @@ namespace CalriVia{
 			if(begin<0)
 				begin =0;
 			CRC16Init();
-			return Crc16.Crc16(ref buf,begin,bufIndex-1,0xffff);
+			return Crc16.Crc16(ref buf,begin,bufIndex-(begin)-1,0xffff);
 		}
 		public int GetCrc16(int begin,int startValue){
 			if(begin<0)
 				begin =0;
 			CRC16Init();
-			return Crc16.Crc16(ref buf,begin,bufIndex-1,startValue&0xffff);
+			return Crc16.Crc16(ref buf,begin,bufIndex-(begin)-1,startValue&0xffff);
 		}
 		public bool VerifyCrc16(int begin){
 			if(begin < 0)

@@ -32,8 +32,8 @@ namespace CalriVia {
             switch(codePage) {
             case utf_8:
                 // The char buffer is sized to the byte count, which is enough for UTF-8, ASCII and
-                // UTF-7, where each byte yields at most one char. Unused slots stay '\0' and end
-                // up inside result.
+                // UTF-7, where each byte yields at most one char. Only the j chars decoded make
+                // result.
                 c = new char[ size ];
                 System.Text.UTF8Encoding u8 = new System.Text.UTF8Encoding();
                 u8.GetDecoder().Convert( s, 0, size, c, 0, size, true, out i, out j, out f );
@@ -59,9 +59,10 @@ namespace CalriVia {
 
             default:
                 ConvertClass.autoConvertByteTab( ref s, size, out c );
+                j = c.Length;
             break;
             }
-            result = new string( c );
+            result = new string( c, 0, j );
         }
         /// <summary>
         /// バイト配列を文字列に変換する

@@ -164,10 +164,11 @@ namespace CalriVia {
                     }
                     else {
                         for (k = 0; k < quant; k++) {
-                            int n = (j < size) ? toInt32(t[j++]) : 0;
+                            int n = (j + k < size) ? toInt32(t[j + k]) : 0;
                             c[i++] = hex(n >> 4);
                             c[i++] = hex(n);
                         }
+                        j += quant;
                     }
                     c[i++] = '\r';
                     c[i++] = '\n';
@@ -218,13 +219,18 @@ namespace CalriVia {
             else {
                 if ( s.Length>0 ) {
                     hValue = 0;
-                    for ( int i = 0; i < s.Length ; i++ ) {
-                        int c = s[i];
-                        if ( c==' ' || !IsHexDigit( c ) ) {
+                    int n = 0;
+                    for ( int i = 0; i <= s.Length ; i++ ) {
+                        // As in the byte branch, the end of the text ends the last value.
+                        int c = i < s.Length ? s[i] : ' ';
+                        if ( ( c==' ' || !IsHexDigit( c ) ) && ( i < s.Length || n > 0 ) ) {
                             // byte 型以外は、16進数 4桁に違いない
                             tv[j++] = From(hValue);
                             hValue = 0;
+                            n = 0;
                         }
+                        else
+                            n++;
                     }
                 }
             }

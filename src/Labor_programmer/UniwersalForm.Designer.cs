@@ -73,6 +73,7 @@ namespace Labor_programmer
             this.Name = "UniwersalForm";
             this.Text = "UniwersalForm";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.UniwersalForm_FormClosing);
+            this.Load += new System.EventHandler(this.UniwersalForm_Load);
             this.ResumeLayout(false);
 
         }

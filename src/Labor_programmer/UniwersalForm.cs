@@ -31,6 +31,9 @@ namespace Labor_programmer
         // "" for the main window, "1".."9" for the extra ones.
         private string number = "";
 
+        // false when the window opens where it was last closed.
+        private bool defaultPosition = true;
+
         // The edit box, list or check box of each field; its Tag is the FieldElement.
         private List<Control> editors = new List<Control>();
 
@@ -58,12 +61,11 @@ namespace Labor_programmer
             : this(ref port, address, devFile, ref counter)
         {
             this.number = number;
+            this.defaultPosition = defaultPosition;
 
             if (languageFile.Length > 0) LanguageSet(languageFile);
 
             counter = Build(devFile, languageName + number, ref messages);
-
-            if (!defaultPosition) RestorePosition();
 
             if (counter > 0)
             {
@@ -595,6 +597,15 @@ namespace Labor_programmer
             Top = settings.IniFile.ReadInteger(s, "top", Top);
             Width = settings.IniFile.ReadInteger(s, "width", Width);
             Height = settings.IniFile.ReadInteger(s, "height", Height);
+        }
+
+        /// <summary>
+        /// The stored geometry is applied when the window is first shown, after MainForm has given
+        /// it its font, so the font's autoscaling does not scale the stored size once more.
+        /// </summary>
+        private void UniwersalForm_Load(object sender, EventArgs e)
+        {
+            if (!defaultPosition) RestorePosition();
         }
 
         private void UniwersalForm_FormClosing(object sender, FormClosingEventArgs e)

@@ -1,3 +1,4 @@
+using System.Text;
 using CalriVia;
 using Xunit;
 
@@ -23,6 +24,25 @@ public class BufferTests
     }
 
     [Fact]
+    public void CrcAndBcdAreTakenFromTheGivenIndex()
+    {
+        // As read from the port: the frame is the start of a larger array.
+        var frame = new BufferT<byte>(new byte[] { 0xAA, 0x01, 0x03, 0x00, 0x00, 0x00, 0x0A, 0, 0 }, 7);
+        Assert.Equal(0xC5CD, frame.GetCrc16(1));
+        Assert.Equal(0xC5CD, frame.GetCrc16(1, 0xffff));
+
+        var bcd = new BufferT<byte>(new byte[] { 0x12, 0x34, 0x56 });
+        Assert.Equal("1234", bcd.GetBcdString(0, 2));
+        Assert.Equal("3456", bcd.GetBcdString(1, 2));
+    }
+
+    [Fact]
+    public void Utf8TextHoldsOnlyTheDecodedCharacters()
+    {
+        Assert.Equal("Zażółć", new BufferT<byte>(Encoding.UTF8.GetBytes("Zażółć")).ToString());
+    }
+
+    [Fact]
     public void BccCoversTheEndIndexAndVerifiesWhatPutBccAppends()
     {
         byte[] data = { 1, 2, 3 };
@@ -34,6 +54,10 @@ public class BufferTests
         Assert.Equal(0xff ^ 0x10 ^ 0x20 ^ 0x30, frame[3]);
         Assert.True(frame.VerifyBcc());
         Assert.Equal(3, frame.Length);
+
+        byte[] four = { 0x01, 0x02, 0x04, 0x80 };
+        Assert.Equal(0x01, new BCC<byte>().Bcc(ref four, 0, 0, 0));
+        Assert.Equal(0xff ^ 0x01, new BCC<byte>().Bcc(ref four, 1));
     }
 
     [Fact]
@@ -50,6 +74,15 @@ public class BufferTests
         Assert.Equal(new byte[] { 0x0A, 0xFF }, ToHex<byte>.FromHex("0A FF"));
         Assert.Equal(new byte[] { 0x12, 0x34, 0x0A }, ToHex<byte>.FromHex("1234 A "));
         Assert.Equal(new byte[] { 0 }, ToHex<byte>.FromHex(""));
+        Assert.Equal(new ushort[] { 0x0A1B, 0x02FF }, ToHex<ushort>.FromHex("0A1B 02FF"));
+        Assert.Equal(new ushort[] { 0x1234 }, ToHex<ushort>.FromHex("1234"));
+    }
+
+    [Fact]
+    public void HexLinesPadTheLastGroupWithZeros()
+    {
+        byte[] t = { 1, 2, 3, 4, 5 };
+        Assert.Equal("0102\r\n0304\r\n0500\r\n", ToHex<byte>.Hex(ref t, 5, 2));
     }
 
     [Fact]

@@ -58,6 +58,17 @@ public class IniFileTests : IDisposable
     }
 
     [Fact]
+    public void SectionKeysEndBeforeTheNextSection()
+    {
+        System.IO.File.WriteAllText(File("s.dev"), "[A]\r\na=1\r\n[B]\r\nb=1\r\n;note\r\nc=2\r\n[C]\r\nd=1\r\n");
+        IniFileName.IniFileElement[] keys;
+        var ini = new IniFileName(File("s.dev"));
+        Assert.Equal(2, ini.ReadSection("B", out keys));
+        Assert.Equal(new[] { "b", "c" }, Array.ConvertAll(keys, k => k.Key));
+        Assert.Equal(1, ini.ReadSection("C", out keys));
+    }
+
+    [Fact]
     public void LanguageTableIsWrittenTranslatedAndReadBack()
     {
         var form = new Form { Name = "Test" };

@@ -52,6 +52,8 @@ public class SeqSenderTests
         Script state;
         Assert.Equal(new[] { DateTime.Now.Year + "ab" }, Run("\\<YEAR> {ab}", out state));
         Assert.Equal(order.LITERAL, state.Result);
+
+        Assert.Equal(new[] { "ab" }, Run("\\<START_SUM>{ab}", out state));
     }
 
     [Fact]

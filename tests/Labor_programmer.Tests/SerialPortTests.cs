@@ -119,6 +119,27 @@ public class SerialPortTests
         }
     }
 
+    [Fact]
+    public void ReportOfACopiedLanguageIsTranslated()
+    {
+        using (var d = new DeviceStandIn("COM3", 1, "A", "000000000000"))
+        {
+            string lng = Path.Combine(d.Ports, "Polski.lng");
+            File.WriteAllText(lng, "[USB_CLASS]\r\nfound=Znalezione porty:\r\nnotFound=Brak portu.\r\n");
+            var usb = new UsbClass();
+            usb.LanguageSet(lng);
+
+            var report = new UsbClass(ref usb.Language);
+            report.SeekUsb(ref report.GUID_SERIAL_PORT, UsbClass.SeekType.SEEK_TOTAL_COM);
+            report.ReportAppend();
+            Assert.StartsWith("Znalezione porty: 1", report.Report.ToString());
+
+            var copy = new CalriVia.IniFileName.LanguageClass();
+            usb.Language.Clone(ref copy);
+            Assert.Equal("Brak portu.", copy["notFound"]);
+        }
+    }
+
     static void CreateLink(string link, string target)
     {
         var p = System.Diagnostics.Process.Start("ln", "-s " + target + " " + link);

@@ -178,6 +178,26 @@ public class UniwersalFormTests : IDisposable
     }
 
     [Fact]
+    public void WindowOpensAtTheSizeAndPlaceItWasClosed()
+    {
+        int counter = 0;
+        string messages = "";
+        FastComClass p = port;
+        var closed = new System.Drawing.Rectangle(30, 40, 500, 400);
+        for (int i = 0; i < 2; i++)
+        {
+            // As MainForm shows a device window: its own font first, then visible.
+            var f = new UniwersalForm(ref p, 17, devFile, "", "ENGLISH", false, ref counter, ref messages);
+            f.Font = new System.Drawing.Font("Arial", 12F);
+            f.Visible = true;
+            Application.DoEvents();
+            if (i > 0) Assert.Equal(closed, f.Bounds);
+            f.Bounds = closed;
+            f.Close();
+        }
+    }
+
+    [Fact]
     public void WindowTextsAreWrittenForTranslationAndUsed()
     {
         string lng = Path.Combine(device.Ports, "Polski.lng");

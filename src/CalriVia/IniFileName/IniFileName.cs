@@ -510,6 +510,8 @@ namespace CalriVia.IniFileName
                 while (!this.eofSection())
                 {
                     this.MoveToNextRow();
+                    //次のセクションの行頭なら終わり
+                    if (this.eofSection()) break;
                     this.MoveSpace();	//空白をスキップする
                     //コメント行は飛ばす
                     if (this.buf[this.index] == ';') continue;

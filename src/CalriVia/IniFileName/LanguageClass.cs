@@ -40,9 +40,10 @@ namespace CalriVia.IniFileName
         public int Clone(ref LanguageClass l)
         {
             // Counts the rows copied into l; the target's previous rows are discarded first, so l
-            // ends up an exact copy of this list.
+            // ends up an exact copy of this list, the choice of the translated text included.
             int num = 0;
             l.LanguageText.Clear();
+            l.alternateFlag = alternateFlag;
 
             foreach (LanguageRowStruct r in LanguageText)
             {
@@ -63,6 +64,7 @@ namespace CalriVia.IniFileName
             // Mirror of Clone: replaces this list with l's rows and returns how many were taken.
             int num = 0;
             LanguageText.Clear();
+            alternateFlag = l.alternateFlag;
 
             foreach (LanguageRowStruct r in l.LanguageText)
             {

@@ -566,7 +566,7 @@ namespace CalriVia.SeqSender
         private SymbolArray Symbols;                        // Symbole przechowywane w klasie
 
         protected order o;   // Flaga wyników i informacji
-        protected string s;
+        protected string s = "";
 
         //======================  Pamięć operacyjna obiektu  ========================
         private int controlSumStart = -1;   //Indeks wystapienia start sumy kontrolnej
