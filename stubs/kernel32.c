@@ -33,7 +33,7 @@ typedef uint16_t WCHAR;
 #define FILE_ATTRIBUTE_DIRECTORY 0x10
 #define FILE_ATTRIBUTE_ARCHIVE 0x20
 
-/* The port handle: a malloc'ed block, freed by the caller (Marshal.FreeHGlobal). */
+/* The port handle: a malloc'ed block, released by CloseHandle as Windows releases a handle. */
 typedef struct {
     int fd;
     DWORD mask;
@@ -110,7 +110,7 @@ BOOL CloseHandle(comm_t *h)
     if (h == NULL || h == INVALID_HANDLE_VALUE || h->fd < 0)
         return 0;
     close(h->fd);
-    h->fd = -1;
+    free(h);
     return 1;
 }
 

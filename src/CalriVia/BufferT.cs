@@ -124,12 +124,13 @@ namespace CalriVia{
 		}
 		/// <summary>
 		/// Detects whether the current culture accepts '.' as the decimal separator; otherwise ','
-		/// is used.
+		/// is used. A culture that groups digits with '.' reads "1.0001" as 10001.
 		/// </summary>
 		public static void floatSepTest(){
 			floatSep = '.';
 			try{
-				double.Parse("1.0001");
+				if(double.Parse("1.0001") != 1.0001)
+					floatSep =',';
 			}
 			catch(System.Exception){
 				floatSep =',';
@@ -488,8 +489,6 @@ namespace CalriVia{
 		public BufferT(){
 			Init();
 			buf = new T[256];
-            // The hash starts from the array identity, so two equal buffers need not return equal
-            // hash codes.
             hashCode = buf.GetHashCode() + 1;
 			Clear();
 		}
@@ -498,9 +497,8 @@ namespace CalriVia{
 			buf = new T[b.buf.Length];
             hashCode = buf.GetHashCode() + 1;
 			b.buf.CopyTo(buf,0);
-			// The length is taken from the source array's capacity, not its content length, so
-			// unused tail slots are copied as content.
-			bufIndex = b.buf.Length;
+			// The capacity is copied whole, the length is the source's content length.
+			bufIndex = b.bufIndex;
 		}
 		public BufferT(string s){
 			Type i = typeof(T);
@@ -900,12 +898,12 @@ namespace CalriVia{
 			// A begin past the end is treated as success and nothing is removed.
 			if(begin>bufIndex)
 				return true;
-			// A length of -1, or one that runs past the capacity, removes everything from begin to
+			// A length of -1, or one that runs past the content, removes everything from begin to
 			// the end.
-			if(len==-1|| buf.Length <=begin+len)
-				len = buf.Length -begin;
-			if(begin+len>=buf.Length)
-				len = buf.Length-begin;
+			if(len==-1|| bufIndex <=begin+len)
+				len = bufIndex -begin;
+			if(begin+len>=bufIndex)
+				len = bufIndex-begin;
 			for(int i = begin; i < bufIndex ; i++){
 				// Elements after the removed range shift down, and zeros fill in from beyond the
 				// capacity.
@@ -1000,7 +998,7 @@ namespace CalriVia{
 				// When spaceFlag is set, leading and trailing spaces are trimmed from the symbol.
 				while(toInt32(buf[rst])==32 && rst < index2 )
 					rst++;
-				while(toInt32(buf[index2])==32&&index2 > rst)
+				while(index2 > rst && toInt32(buf[index2-1])==32)
 					index2--;
 			}
 			int tcnt = index2-rst;
@@ -1042,9 +1040,8 @@ namespace CalriVia{
 			int i,j;
 			for(j =start;j < bufIndex; j++  ){
 				if(toInt32(buf[j])==toInt32(key[0])){
-					// A match near the end can read past bufIndex into zeroed slots, and it needs
-					// the key length to fit within the capacity.
-					for(i =1;i < lenKey;i++){
+					// A match that would run past bufIndex ends there and is no match.
+					for(i =1;i < lenKey && j+i < bufIndex;i++){
 						if(toInt32(buf[j+i]) !=toInt32(key[i]))
 							break;
 					}
@@ -1067,7 +1064,7 @@ namespace CalriVia{
 			if(typeof(T).Equals(typeof(byte))){
 				for(j =start;j < bufIndex; j++  ){
 					if(toInt32(buf[j])==key[0]){
-						for(i =1;i < lenKey;i++){
+						for(i =1;i < lenKey && j+i < bufIndex;i++){
 							if(toInt32(buf[j+i]) !=(key[i]))
 								break;
 						}
@@ -1080,7 +1077,7 @@ namespace CalriVia{
 				StringConverter bc = new StringConverter(ref key,lenKey);
 				for(j =start;j < bufIndex; j++  ){
 					if(toInt32(buf[j])==bc.result[0]){
-						for(i =1;i < lenKey;i++){
+						for(i =1;i < lenKey && j+i < bufIndex;i++){
 							if(toInt32(buf[j+i]) !=(bc.result[i]))
 								break;
 						}
@@ -1105,7 +1102,7 @@ namespace CalriVia{
 				lenKey =bc.size;
 				for(j =start;j < bufIndex; j++  ){
 					if(toInt32(buf[j])==bc.result[0]){
-						for(i =1;i < lenKey;i++){
+						for(i =1;i < lenKey && j+i < bufIndex;i++){
 							if(toInt32(buf[j+i]) !=(bc.result[i]))
 								break;
 						}
@@ -1117,7 +1114,7 @@ namespace CalriVia{
 			else{
 				for(j =start;j < bufIndex; j++  ){
 					if(toInt32(buf[j])==key[0]){
-						for(i =1;i < lenKey;i++){
+						for(i =1;i < lenKey && j+i < bufIndex;i++){
 							if(toInt32(buf[j+i]) !=(key[i]))
 								break;
 						}
@@ -1369,13 +1366,15 @@ namespace CalriVia{
 					break;
 				}
 			}
-			// An LF directly after the CR is consumed too, so CRLF and a lone CR both end a line.
+			// An LF directly after the CR is consumed too, so CRLF and a lone CR both end a line;
+			// the line holds the len elements before them.
+			int len = i;
 			if(toInt32(buf[i+1])== 0x0a)
 				i++;
-			T[] ss =new T[i+1];
+			T[] ss =new T[len+1];
 //get string 
-			if(i>0){
-				for(int j =0 ; j < i;j++)
+			if(bufIndex>0){
+				for(int j =0 ; j < len;j++)
 					ss[j]=buf[j];
 				DeleteArea(0,i+1);
 			}
@@ -1662,8 +1661,8 @@ namespace CalriVia{
 			for(int j=0;j < i; j+=2){
 				d = toInt32(buf[j]);
 				h = toInt32(buf[j+1]);
-				ret &=(d ==0);
-				ret &=(h ==0);
+				ret &=(d !=0);
+				ret &=(h !=0);
 				// Each pair of ASCII hex digits becomes one byte written at j/2, so the result
 				// overwrites the front of the buffer. Example: "1F" becomes 0x1F.
 				buf[j/2]=From((fromHex(d)<<4) |fromHex(h));
@@ -1702,7 +1701,11 @@ namespace CalriVia{
 			return Compare(ref second);
 		}
 		public override int GetHashCode(){
-			return hashCode ;
+			// Taken from the content, as Equals compares it, so equal buffers hash alike.
+			int h = 1;
+			for(int i = 0; i < bufIndex; i++)
+				h = h*31 + toInt32(buf[i]);
+			return h ;
 		}
 		#endregion
 		#region HAS_OPERATOR
@@ -1755,7 +1758,7 @@ namespace CalriVia{
 		public static BufferT<T> operator * (BufferT<T> first, int v){
 			int i;
 			for(i=0;i<first.bufIndex;i++){
-				From(v*toInt32(first.buf[i]));				
+				first.buf[i] = From(v*toInt32(first.buf[i]));				
 			}
 			return first;
 		}
@@ -1767,7 +1770,9 @@ namespace CalriVia{
 					if(cnt==v){
 						// Returns the v-th zero-separated field, counting from 0; an out-of-range
 						// v gives an empty buffer.
-						return new BufferT<T>(first.SubString(begin,i-begin));
+						// An empty field gives an empty buffer, as SubString takes length 0 for
+						// "to the end".
+						return i == begin ? new BufferT<T>() : new BufferT<T>(first.SubString(begin,i-begin));
 					}
 					cnt++;
 					begin = i+1;
@@ -1800,9 +1805,9 @@ namespace CalriVia{
 						return false;
 				}
 			}
-			// Equal prefixes are decided by length, so a shorter or equal first buffer counts as
-			// greater, and equal buffers are both > and <.
-			if(first.bufIndex <= second.bufIndex)
+			// Equal prefixes are decided by length: only the longer buffer is greater, and equal
+			// buffers are neither > nor <.
+			if(first.bufIndex > second.bufIndex)
 				return true;
 			return false;	
 		}
@@ -1816,7 +1821,7 @@ namespace CalriVia{
 						return false;
 				}
 			}
-			if(first.bufIndex >= second.bufIndex)
+			if(first.bufIndex < second.bufIndex)
 				return true;
 			return false;	
 		}
@@ -1824,9 +1829,8 @@ namespace CalriVia{
 			get{
 				if(i < 0)
 					return From(0);
-				// Indexes up to and including bufIndex return the stored slot; only those beyond
-				// it return 0.
-				if(i > bufIndex)
+				// Indexes below bufIndex return the stored slot; those at or beyond it return 0.
+				if(i >= bufIndex)
 					return From(0); 
 				return buf[i];
 			}

@@ -11,11 +11,11 @@ namespace CalriVia {
         public int    charsUsed;
 
         /// <summary>
-        /// This inserts a gap at index i by shifting bytes right, and only while two spare bytes
-        /// remain. When the buffer is full it does nothing, and the caller then overwrites byte i
-        /// instead of inserting.
+        /// This inserts a gap at index i by shifting bytes right. When fewer than three spare bytes
+        /// remain, the buffer first grows, so the caller always writes into a new gap.
         /// </summary>
         private void Surround( int i ) {
+            if (size >= result.Length - 2) Array.Resize( ref result, size + 3 );
             if (size < result.Length - 2) {
                 size++;
                 for (int j = size; j > i; j--) result[j] = result[j - 1];
@@ -49,8 +49,7 @@ namespace CalriVia {
             Doing( ref s );
             if (CrLfFlag) {
                 // Lone CR becomes CR LF and lone LF becomes CR LF, while an existing CR LF pair is
-                // skipped. The spare room comes only from the 3x sizing, so pure ASCII text always
-                // has room, but text that already fills the buffer may lose bytes. Note that LF
+                // skipped. Surround grows the buffer when the 3x sizing leaves no room. Note that LF
                 // followed by CR counts as already paired and is left as it is.
                 for (int i = 0; i < size && i < result.Length - 1; i++)
                     if (result[i] == 0x0D && result[i + 1] == 0x0A) i++;

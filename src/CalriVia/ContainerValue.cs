@@ -201,13 +201,12 @@ namespace CalriVia {
             }
         }
         /// <summary>
-        /// Indices 0 to 4 are accepted; index 4 gives a shift of 64, which wraps to 0 and returns
-        /// the same word as index 0.
+        /// Indices 0 to 3 are accepted, the four words of uint64V; any other index gives 0.
         /// </summary>
         public ushort UInt16Tab(int i) {
             if(i<0)
                 return 0;
-            if(i>4)
+            if(i>3)
                 return 0;
             return (ushort)((uint64V>>i*16)&0xFFFFU);
         }
@@ -284,7 +283,7 @@ namespace CalriVia {
                     type   = valueType.NONE_TYPE;
                     parsed = false;
                 }
-                if(parsed)
+                if(parsed || number == null)
                     return;
                 // A separator at index 0 gives idx 0, which is not above 0, so a value like ".5"
                 // gets no retry and stays NONE_TYPE with floatV at 0.
@@ -444,7 +443,7 @@ namespace CalriVia {
                     type    = valueType.NONE_TYPE;
                     parsed  = false;
                 }
-                if(parsed)
+                if(parsed || number == null)
                     return;
                 int idx = number.IndexOf('.');
                 if(idx>0) {
@@ -555,7 +554,7 @@ namespace CalriVia {
                     type     = valueType.NONE_TYPE;
                     parsed   = false;
                 }
-                if(parsed)
+                if(parsed || number == null)
                     return;
                 int idx = number.IndexOf('.');
                 if(idx>0) {

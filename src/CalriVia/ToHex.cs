@@ -371,9 +371,8 @@ namespace CalriVia {
                 buffer[ 0 ] = '\0';
                 return;
             }
-            // Every byte is escaped as "[xNN]", which is 5 chars, while the buffer allows 6 per
-            // byte. The unused tail is left as '\0' and stays in ToString's output.
-            buffer = new char[ 6 * len ];
+            // Every byte is escaped as "[xNN]", which is 5 chars, so the buffer holds 5 per byte.
+            buffer = new char[ 5 * len ];
             int k = 0;
             for ( int i = 0; i < len; i++ ) {
                 buffer[ k++ ] = '[';
@@ -386,7 +385,7 @@ namespace CalriVia {
         public 
         ToPrintAll( string s ) {
             if ( s.Length > 0 ) {
-                buffer = new char[ 6 * s.Length ];
+                buffer = new char[ 5 * s.Length ];
                 int k = 0;
                 for ( int i = 0; i < s.Length; i++ ) {
                     buffer[ k++ ] = '[';
@@ -469,20 +468,20 @@ namespace CalriVia {
         }
         public 
         ToByte( ref string s ) {
-            // The output buffer holds s.Length bytes, so any non-ASCII text overflows it and the
-            // encoder throws.
-            byte[] ss = new byte[ s.Length + 1 ];
+            // The output buffer holds 3 bytes per char, which is enough for any UTF-8 text; only
+            // the bs bytes encoded are converted.
+            byte[] ss = new byte[ 3 * s.Length + 1 ];
             int    charsUsed;
             int    bs = 0;
             bool   b = false; // flag
             bufferSize = 0;
             UTF8Encoding u8 = new UTF8Encoding();
-            u8.GetEncoder().Convert(s.ToCharArray(0, s.Length), 0, s.Length, ss, 0, s.Length, 
+            u8.GetEncoder().Convert(s.ToCharArray(0, s.Length), 0, s.Length, ss, 0, 3 * s.Length, 
                                                     true, out charsUsed, out bs, out b);
             // The flag is true only when the whole input was consumed; if it is false, buffer
             // stays null.
             if(b) 
-                Convert( ref ss, s.Length );
+                Convert( ref ss, bs );
         }
     }
 }

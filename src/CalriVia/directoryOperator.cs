@@ -115,16 +115,9 @@ namespace CalriVia
 			{
 				do
 				{
-					if ((fd.dwFileAttributes & FileAttributes.Directory) != 0)
-					{
-						if (fd.cFileName != "." && fd.cFileName != ".." && subdirectorySeekFlag)
-						{
-							folders++;
-							if (level > 0)
-								RecurseDirectory(directory + "\\" + fd.cFileName, level - 1);
-						}
-					} 
-					else
+					// Subdirectories are sought below with "*", as a file pattern such as "*.lng"
+					// matches none of them.
+					if ((fd.dwFileAttributes & FileAttributes.Directory) == 0)
 					{
 						files++;
 						size += (fd.nFileSizeLow + fd.nFileSizeHigh * (long)Math.Pow(2, 32));
@@ -133,12 +126,33 @@ namespace CalriVia
 				} while (FindNextFile(handle, out fd));
 				FindClose(handle);
 			}
+			if (subdirectorySeekFlag && (handle = FindFirstFile(directory + "\\*", out fd)) != invalidHandleValue)
+			{
+				do
+				{
+					if ((fd.dwFileAttributes & FileAttributes.Directory) != 0)
+					{
+						if (fd.cFileName != "." && fd.cFileName != "..")
+						{
+							folders++;
+							if (level > 0)
+								RecurseDirectory(directory + "\\" + fd.cFileName, level - 1);
+						}
+					} 
+				} while (FindNextFile(handle, out fd));
+				FindClose(handle);
+			}
 			return;
 		}
 
 		private int SeekFilesDoing()
 		{
-			RecurseDirectory(directoryPath, directoryOperator.MAX_ALTERNATE);
+			// Each search starts from empty results, and goes no deeper than Level.
+			filesArray.Clear();
+			size = 0;
+			files = 0;
+			folders = 0;
+			RecurseDirectory(directoryPath, level);
 			return (this.files);
 		}
 
@@ -179,7 +193,8 @@ namespace CalriVia
 		{
 			try {
 				string dirName = Path.GetDirectoryName(s);
-				if (Directory.Exists(dirName))
+				// A plain file name has no directory part and lies in the current directory.
+				if (dirName == "" || Directory.Exists(dirName))
 					return true;
 				Directory.CreateDirectory(dirName);
 				return true;

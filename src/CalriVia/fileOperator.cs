@@ -12,7 +12,8 @@ namespace CalriVia
 		{
 			try {
 				string dirName = Path.GetDirectoryName(s);
-				if (Directory.Exists(dirName))
+				// A plain file name has no directory part and lies in the current directory.
+				if (dirName == "" || Directory.Exists(dirName))
 					return true;
 				Directory.CreateDirectory(dirName);
 				return true;
@@ -39,7 +40,7 @@ namespace CalriVia
 				if(s > 0) {
 					using(var fs = new FileStream(name, FileMode.Open, FileAccess.Read) ) {
 						using( var br = new BinaryReader(fs) ) {
-							for(int i = begin; i < s && i < end; i++) {
+							for(int i = begin; i - begin < s && i < end; i++) {
 								buf[i] = br.ReadByte();
 								result++;
 							}
@@ -111,7 +112,9 @@ namespace CalriVia
 					fs.SetLength(0);
 					using(var bw = new BinaryWriter(fs, System.Text.Encoding.Unicode) ) {
 						for(int i = begin; i < end; i++) {
-							bw.Write(buf[i]);
+							// Each char goes as its UTF-16 code unit, so the halves of a surrogate
+							// pair are written one by one.
+							bw.Write((ushort)buf[i]);
 							result++;
 						}
 					}

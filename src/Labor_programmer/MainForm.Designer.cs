@@ -225,7 +225,7 @@ namespace Labor_programmer
             "9600",
             "19200",
             "38400",
-            "56200",
+            "57600",
             "115200"});
             this.comboBox2.Location = new System.Drawing.Point(20, 80);
             this.comboBox2.Name = "comboBox2";

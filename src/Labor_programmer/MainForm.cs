@@ -208,9 +208,8 @@ namespace Labor_programmer
             // register 0xFFEF, 16 registers. The reply carries the version and the device name.
             bufBCD.PutModbusQuestion(address, 4, 0xFFEF, 16);
 
-            // The request is sent three times. Each pass clears the port first, so the buffer
-            // holds only the last reply. "No device" is reported only when the third pass receives
-            // nothing.
+            // The request is sent up to three times, until a reply comes. Each pass clears the port
+            // first. "No device" is reported only when the third pass receives nothing.
             for(int test=0;test<3; ++test)
             {
                 dlTrafcone = 0;
@@ -220,6 +219,7 @@ namespace Labor_programmer
                 // Waits up to 200 for the reply. dlTrafcone is the number of bytes actually read
                 // into the 256-byte table.
                 Port.Read(ref tablica, out dlTrafcone, 200);
+                if (dlTrafcone > 0) break;
                 if (dlTrafcone == 0 && test == 2)
                 {
                     this.Message(Language["noDevice"] + " " + Port.ToString());

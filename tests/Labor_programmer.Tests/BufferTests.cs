@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
+using System.Threading;
 using CalriVia;
 using Xunit;
 
@@ -106,5 +109,102 @@ public class BufferTests
         Assert.Equal(-42, BufferT<char>.ToInteger(" -42"));
         Assert.True(BufferT<char>.IsHInteger("0x0010"));
         Assert.False(BufferT<char>.IsInteger("12a"));
+    }
+
+    static BufferT<T> Filled<T>(string text) where T : System.IConvertible
+    {
+        var b = new BufferT<T>();
+        b.Append(text);
+        return b;
+    }
+
+    [Fact]
+    public void DeleteAreaAndGetLineStayWithinTheContent()
+    {
+        BufferT<byte> b = Filled<byte>("ABC");
+        Assert.True(b.DeleteArea(1));
+        Assert.Equal(1, b.Length);
+        Assert.Equal("A", b.ToString());
+
+        BufferT<char> t = Filled<char>("AB\r\nCD");
+        Assert.Equal("AB", new string(t.GetLine()).TrimEnd('\0'));
+        Assert.Equal("CD", new string(t.GetLine()).TrimEnd('\0'));
+        Assert.Equal(0, t.Length);
+        t.Append("\rX");
+        Assert.Equal("", new string(t.GetLine()).TrimEnd('\0'));
+        Assert.Equal("X", t.ToString());
+    }
+
+    [Fact]
+    public void OperatorsWorkOnTheContent()
+    {
+        Assert.Equal(new byte[] { 3, 6 }, (new BufferT<byte>(new byte[] { 1, 2 }) * 3).Bytes);
+
+        var fields = new BufferT<byte>(new byte[] { (byte)'A', 0, 0, (byte)'B' });
+        Assert.Equal(0, (fields ^ 1).Length);
+        Assert.Equal("B", (fields ^ 2).ToString());
+
+        BufferT<byte> a = Filled<byte>("A"), ab = Filled<byte>("AB"), a2 = Filled<byte>("A");
+        Assert.True(ab > a);
+        Assert.False(a > ab);
+        Assert.False(a > a2);
+        Assert.True(a < ab);
+        Assert.False(ab < a);
+        Assert.False(a < a2);
+    }
+
+    [Fact]
+    public void CopiesAndEqualBuffersHoldTheSameContentAndHash()
+    {
+        BufferT<byte> a = Filled<byte>("AB");
+        var copy = new BufferT<byte>(ref a);
+        Assert.Equal(2, copy.Length);
+        Assert.Contains(new BufferT<byte>("AB"), new HashSet<BufferT<byte>> { a });
+    }
+
+    [Fact]
+    public void HexTextSymbolsAndKeysAreReadWithinTheContent()
+    {
+        BufferT<byte> h = Filled<byte>("1F2A");
+        Assert.True(h.FromHex());
+        Assert.Equal(new byte[] { 0x1F, 0x2A }, h.Bytes);
+
+        BufferT<char> g = Filled<char>("ab  ;c");
+        int index = 0;
+        Assert.Equal("ab", g.GetSymbol(ref index, true, ';', '\r', '\n'));
+
+        var k = new BufferT<byte>(new byte[] { 1, 2, 3 });
+        Assert.Equal(-1, k.Seek(new byte[] { 3, 4 }));
+        Assert.Equal(1, k.Seek(new byte[] { 2, 3 }));
+        Assert.Equal(-1, new BufferT<char>("abc").Seek("cd"));
+    }
+
+    [Fact]
+    public void DecimalsAreReadUnderACultureThatGroupsWithDot()
+    {
+        CultureInfo saved = Thread.CurrentThread.CurrentCulture;
+        try
+        {
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            BufferT<char>.floatSepTest();
+            string s = "3.25V";
+            Assert.Equal(3.25, BufferT<char>.ToDouble(ref s));
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = saved;
+            BufferT<char>.floatSepTest();
+        }
+    }
+
+    [Fact]
+    public void TextConversionsKeepEveryByte()
+    {
+        Assert.Equal(Encoding.UTF8.GetBytes("\u20ac\u20ac\u20ac\r\n"), new BufferT<byte>("\u20ac\u20ac\u20ac\n", true).Bytes);
+        Assert.Equal("[x41][x0A]", new ToPrintAll("A\n").ToString());
+
+        string marked = "\u0142[x0D]";
+        var bytes = new ToByte(ref marked);
+        Assert.Equal(new byte[] { 0xC5, 0x82, 0x0D }, new List<byte>(bytes.buffer).GetRange(0, bytes.bufferSize).ToArray());
     }
 }

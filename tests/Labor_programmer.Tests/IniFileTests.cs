@@ -82,10 +82,13 @@ public class IniFileTests : IDisposable
         Assert.Contains("[TEST]", text);
         System.IO.File.WriteAllText(File("p.lng"), text.Replace("=Hello", "=Dzień dobry").Replace("=Second line", "=Druga linia"));
 
-        Assert.Equal(3, l.LanguageSet(form, File("p.lng")));
+        l.Append("bye", "Bye");
+        Assert.Equal(4, l.LanguageSet(form, File("p.lng")));
         Assert.Equal("Dzień dobry", l["hello"]);
         Assert.Equal("First line\r\nDruga linia", l["help"]);
-        Assert.Equal(3, l.LanguageAlternateFileSet(form, File("q.lng")));
+        Assert.Equal("Bye", l["bye"]);
+        Assert.Equal("Bye", l[3]);
+        Assert.Equal(4, l.LanguageAlternateFileSet(form, File("q.lng")));
     }
 
     private static Form Settings(string text, string choice, bool check)
@@ -117,15 +120,99 @@ public class IniFileTests : IDisposable
     {
         var f = new Form { Name = "Main" };
         f.Controls.Add(new Label { Name = "label1", Text = "Port" });
-        f.Controls.Add(new CheckBox { Name = "checkBox1", Text = "true" });
+        f.Controls.Add(new CheckBox { Name = "checkBox1", Text = "Log" });
+        f.Controls.Add(new Button { Name = "button1", Text = "Start" });
         Form g = f;
         var captions = new formLanguage(File("c.ini"));
         captions.Saving(ref g);
 
         var other = new Form { Name = "Main" };
+        other.Controls.Add(new Label { Name = "label1" });
         other.Controls.Add(new CheckBox { Name = "checkBox1" });
+        other.Controls.Add(new Button { Name = "button1" });
         Form h = other;
         captions.LoadingValues(ref h);
-        Assert.True(((CheckBox)other.Controls["checkBox1"]).Checked);
+        Assert.Equal("Port", other.Controls["label1"].Text);
+        Assert.Equal("Log", other.Controls["checkBox1"].Text);
+        Assert.Equal("Start", other.Controls["button1"].Text);
+    }
+
+    [Fact]
+    public void EachControlArrayKeepsItsText()
+    {
+        var form = new Form { Name = "Test" };
+        Control[] first = { new Label { Name = "label7", Text = "One" } };
+        Control[] second = { new Button { Name = "button7", Text = "Two" } };
+        var c = new LanguageClass();
+        c.InitFromForm(form, ref first);
+        c.InitFromForm(form, ref second);
+        c.ChangingForm(form, ref second);
+        Assert.Equal("Two", second[0].Text);
+    }
+
+    [Fact]
+    public void CachedSectionFollowsDeleteEraseAndANewFile()
+    {
+        System.IO.File.WriteAllText(File("e.ini"), "[S]\r\na=1\r\nb=2\r\n[T]\r\nc=3\r\n");
+        var ini = new IniFileName(File("e.ini"));
+        Assert.Equal("1", ini.ReadString("S", "a"));
+        Assert.True(ini.DeleteKey("S", "a"));
+        ini.Write("S", "d", "4");
+        Assert.True(ini.EraseSection("T"));
+        ini.Write("T", "e", "5");
+        ini.Update();
+
+        var back = new IniFileName(File("e.ini"));
+        Assert.Equal("", back.ReadString("S", "a"));
+        Assert.Equal("4", back.ReadString("S", "d"));
+        Assert.Equal("", back.ReadString("T", "c"));
+        Assert.Equal("5", back.ReadString("T", "e"));
+        Assert.Equal("", back.ReadString("T", "d"));
+
+        System.IO.File.WriteAllText(File("f.ini"), "[S]\r\nz=9\r\n");
+        back.nameFile = File("f.ini");
+        Assert.Equal("9", back.ReadString("S", "z"));
+    }
+
+    [Fact]
+    public void KeysAddedAfterALastRowWithoutLineBreakAndALonePercentAreKept()
+    {
+        System.IO.File.WriteAllText(File("n.ini"), "[S]\r\na=1");
+        var ini = new IniFileName(File("n.ini"));
+        ini.Write("S", "b", "2");
+        ini.Write("T", "c", "3");
+        ini.Update();
+        var back = new IniFileName(File("n.ini"));
+        Assert.Equal("1", back.ReadString("S", "a"));
+        Assert.Equal("2", back.ReadString("S", "b"));
+        Assert.Equal("3", back.ReadString("T", "c"));
+
+        var percent = new IniFileName(File("50%.ini"));
+        percent.Write("S", "k", "v");
+        percent.Update();
+        Assert.Equal("v", new IniFileName(File("50%.ini")).ReadString("S", "k"));
+    }
+
+    [Fact]
+    public void FilesAreWrittenByPlainNameAndReadAtAnOffset()
+    {
+        string saved = Environment.CurrentDirectory;
+        try
+        {
+            Environment.CurrentDirectory = dir;
+            byte[] data = { 1, 2, 3 };
+            Assert.Equal(3, CalriVia.fileOperator.WriteToFile("plain.bin", ref data));
+            byte[] back = new byte[5];
+            Assert.Equal(3, CalriVia.fileOperator.ReadFromFile("plain.bin", ref back, 2, 5));
+            Assert.Equal(new byte[] { 0, 0, 1, 2, 3 }, back);
+
+            char[] text = "a\ud83d\ude00".ToCharArray();
+            Assert.Equal(3, CalriVia.fileOperator.WriteToFile("plain.txt", ref text));
+            Assert.Equal("a\ud83d\ude00", System.IO.File.ReadAllText(File("plain.txt"), Encoding.Unicode));
+        }
+        finally
+        {
+            Environment.CurrentDirectory = saved;
+        }
     }
 }

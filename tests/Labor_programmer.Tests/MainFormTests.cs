@@ -28,7 +28,7 @@ public class MainFormTests
             string[] lines = p.StandardOutput.ReadToEnd().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
             Assert.True(ended);
-            Assert.Equal(new[] { "port Serial port (COM8)", "device DEFAULT", "version 0102.03.05 10.02", "window Device - first registers 8", "open True", "open False" }, lines);
+            Assert.Equal(new[] { "port Serial port (COM8)", "device DEFAULT", "version 0102.03.05 10.02", "window Device - first registers 8", "open True 57600", "open False" }, lines);
         }
     }
 
@@ -46,13 +46,15 @@ public class MainFormTests
         var port = (FastComClass)typeof(MainForm).GetField("Port", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         Console.WriteLine("port " + Find(form, "comboBox1").Text);
 
+        var baud = (ComboBox)Find(form, "comboBox2");
+        baud.SelectedIndex = baud.Items.IndexOf("57600");
         ((Button)Find(form, "button1")).PerformClick();
         Application.DoEvents();
         Console.WriteLine("device " + Find(form, "device").Text);
         Console.WriteLine("version " + Find(form, "version").Text);
         foreach (UniwersalForm w in Application.OpenForms.OfType<UniwersalForm>())
             Console.WriteLine("window " + w.Text + " " + w.Controls.Find("fieldsPanel", true)[0].Controls.OfType<TextBox>().Count(t => t.Text == "0"));
-        Console.WriteLine("open " + port.IsOpen());
+        Console.WriteLine("open " + port.IsOpen() + " " + port.baudRate);
 
         ((Button)Find(form, "button2")).PerformClick();
         Console.WriteLine("open " + port.IsOpen());

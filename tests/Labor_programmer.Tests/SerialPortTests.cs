@@ -57,11 +57,34 @@ public class SerialPortTests
     }
 
     [Fact]
+    public void ReadEndsAtAPatternThatIsTheWholeReply()
+    {
+        using (new DeviceStandIn("COM12", 5, "X", "000000000000"))
+        {
+            FastComClass port = OpenPort("COM12");
+            var reply = new BufferT<byte>(new byte[] { 5, 0xAB, 1, 0, 0 }, 3);
+            reply.PutCrc16();
+            byte[] pattern = reply.Bytes, buf = new byte[64];
+            BufferT<byte> question = Question(5, 0x2B, 0, 1);
+            uint count;
+            port.ClearAll();
+            port.Write(question.Bytes);
+            port.WaitToEndWrite(question.Length);
+            bool found = port.Read(ref buf, out count, 200, ref pattern);
+            port.Close();
+
+            Assert.True(found);
+            Assert.Equal(5u, count);
+        }
+    }
+
+    [Fact]
     public void OpeningAPortThatIsNotThereThrows()
     {
         using (new DeviceStandIn())
         {
             var port = new FastComClass();
+            Assert.False(port.SetName("Serial port COM"));
             port.SetName(7);
             Assert.Throws<NullReferenceException>(() => port.Open());
             Assert.False(port.IsOpen());
@@ -81,6 +104,27 @@ public class SerialPortTests
             Assert.Equal(2, lng.Length);
             Assert.Contains(lng[0].Name, new[] { "Polski.lng", "Deutsch.LNG" });
             Assert.Equal(0, new directoryOperator(d.Ports, "*.dev", true).Length);
+        }
+    }
+
+    [Fact]
+    public void DirectoryOperatorDescendsIntoSubdirectoriesUpToLevel()
+    {
+        using (var d = new DeviceStandIn())
+        {
+            Directory.CreateDirectory(Path.Combine(d.Ports, "a.d", "b.d"));
+            File.WriteAllText(Path.Combine(d.Ports, "t.lng"), "");
+            File.WriteAllText(Path.Combine(d.Ports, "a.d", "x.lng"), "");
+            File.WriteAllText(Path.Combine(d.Ports, "a.d", "b.d", "y.lng"), "");
+
+            Assert.Equal(3, new directoryOperator(d.Ports, "*.lng", true).Length);
+            var limited = new directoryOperator(true);
+            limited.Level = 0;
+            limited.Value = d.Ports;
+            Assert.Equal(1, limited.Length);
+            limited.Level = 1;
+            limited.Value = d.Ports;
+            Assert.Equal(2, limited.Length);
         }
     }
 

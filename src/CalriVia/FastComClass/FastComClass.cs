@@ -178,7 +178,7 @@ namespace CalriVia.FastComClass
         public bool sendingLogFlag = false; // send log
         public bool receivingLogFlag = false; // receive log
         public bool wayLogFlag = false;	//description to log: send: <- receive:  ->
-        public string comDescribe; //  COM1... COM256
+        public string comDescribe = ""; //  COM1... COM256
 
         public int handshake;
 
@@ -336,7 +336,7 @@ namespace CalriVia.FastComClass
                     pos += 3;
                     sum = 0;
                     s = s.Substring(pos, s.Length - pos);
-                    if(IsDigit(s[0]))
+                    if(s.Length > 0 && IsDigit(s[0]))
                     {
                         for(pos = 0; pos < s.Length; pos++)
                         {
@@ -452,7 +452,7 @@ namespace CalriVia.FastComClass
             comOpenFlag = true;
             //set up queues lengths
             bufErrorCode = 0;
-            if (SetupComm(header, 30000, 30000))
+            if (!SetupComm(header, 30000, 30000))
             {
                 bufErrorCode = Marshal.GetLastWin32Error();
             }
@@ -532,9 +532,9 @@ namespace CalriVia.FastComClass
                 // pause lets that take effect first.
                 ClearAll();
                 Wait(100);
+                // CloseHandle releases the handle itself; it is no heap block to free.
                 CloseHandle(header);
                 comOpenFlag = false;
-                Marshal.FreeHGlobal(header);
                 if (logFlag) Log.Append(Language["close"] + " " + comName + "\r\n");
             }
         }
@@ -888,11 +888,10 @@ namespace CalriVia.FastComClass
                     if (pattern.Length > 0)
                     {
                         if (patPos < 0) patPos = 0;
-                        // The search only starts once more bytes are held than the pattern length.
-                        // A buffer holding exactly the pattern is not tested until more data
-                        // arrives.
+                        // The search starts once at least the pattern length is held, so a buffer
+                        // holding exactly the pattern is tested too.
                         int limit = (int)bufQuantity - pattern.Length;
-                        if (limit > 0)
+                        if (limit >= 0)
                         {
                             for (; patPos <= limit; patPos++)
                             {

@@ -63,6 +63,7 @@ namespace CalriVia.IniFileName
             int i = 0, j = 0;
             this.changeFlag = false;
             this.index = 0;
+            this.sectionName = null;	// a new file: no section is cached
             this.securityFlag = false;
             if (this.name == null) name = "%app%config.cfg";
 
@@ -89,10 +90,10 @@ namespace CalriVia.IniFileName
                 if (i == bufName.Length) break;		//最後までコマンド文字列は見つかりませんでした。
 
                 //ファイル名にあるコマンド文字列を見つけました。内容を解析します。
-                string str1 = bufName.ToString().Substring(i, j - i + 1);	//コマンド文字列を抜き取る。
+                string str1 = bufName.ToString().Substring(i, Math.Min(j - i + 1, bufName.Length - i));	//コマンド文字列を抜き取る。
                 // The whole %...% token, both percent signs included, is removed before any
                 // replacement is inserted at i. A token with no closing '%' leaves j at the buffer
-                // length, so the removal runs to the end of the name.
+                // length, so the token and the removal run to the end of the name.
                 bufName.Remove(i, j - i + 1);	//コマンド文字列全てを、ファイル名から削除する。
                 switch (str1.ToLower())
                 {
@@ -153,6 +154,9 @@ namespace CalriVia.IniFileName
                 this.buf.Clear();		//まず、バッファを空っぽにする
                 this.buf.ReadFromFile(fileName, 4);
             }
+            // A last row without a line break gets one, so a section or key added after it starts
+            // a row of its own.
+            if (this.buf.Length > 0 && "\r\n".IndexOf(this.buf[this.buf.Length - 1]) < 0) this.buf.Append("\r\n");
             // Loading never counts as a change, so a file that is only read is never written back.
             this.changeFlag = false;
         }
@@ -470,8 +474,10 @@ namespace CalriVia.IniFileName
         {
             if (this.MoveToSection(Section) && this.MoveToIdent(Ident))
             {
-                // rowBegin..rowEnd includes the line break, so the whole line goes.
+                // rowBegin..rowEnd includes the line break, so the whole line goes, and the
+                // section ends that much earlier.
                 this.buf.Remove(this.rowBegin, this.rowEnd - this.rowBegin);
+                this.sectionEnd -= this.rowEnd - this.rowBegin;
                 this.changeFlag = true;
                 return true;
             }
@@ -484,8 +490,10 @@ namespace CalriVia.IniFileName
         {
             if (this.MoveToSection(Section))
             {
-                // Removes the header and every row up to the next header.
+                // Removes the header and every row up to the next header; the section is no longer
+                // cached.
                 this.buf.Remove(this.sectionBegin, this.sectionEnd - this.sectionBegin);
+                this.sectionName = null;
                 this.changeFlag = true;
                 return true;
             }
@@ -623,8 +631,8 @@ namespace CalriVia.IniFileName
         // ReadString(IniFileElement[j].Key, のように大抵はつかう)
         public string ReadString(string Section, string Ident, string Default)
         {
-            // A Section that differs from the cached sectionName triggers a full lookup, and the
-            // value is trimmed on that path. On a cache hit the value is returned untrimmed.
+            // A Section that differs from the cached sectionName triggers a full lookup. The value
+            // is trimmed on both paths.
             if (this.sectionName != Section)
             {
                 if (this.MoveToSection(Section) && this.MoveToIdent(Ident))
@@ -639,7 +647,11 @@ namespace CalriVia.IniFileName
             {
                 this.sectionEnd = this.GiveSectionEnd();
             }
-            if (this.MoveToIdent(Ident)) return this.valueString;
+            if (this.MoveToIdent(Ident))
+            {
+                this.NoSpace(ref this.valueString);
+                return this.valueString;
+            }
             return Default;
         }
 

@@ -199,7 +199,7 @@ namespace CalriVia.IniFileName
 
                 r = LanguageText[i];
                 // A key missing from the file yields an empty string, which replaces any earlier
-                // alternate for that row.
+                // alternate for that row, so the row shows its default text.
                 s = IniFile.ReadString(section, r.key, "");
 
                 // Remove and Insert at i replace the struct copy in place, keeping list order
@@ -462,9 +462,9 @@ namespace CalriVia.IniFileName
         /// <param name="c"></param>
         public void InitFromForm(Form f, ref Control[] c)
         {
-            // The key is the array's ToString text rather than a control name, so ChangingForm(f,
-            // ref c) must be given an array of the same type to find the row again.
-            LanguageText.Add(new LanguageRowStruct(c.ToString(), c[0].Text));
+            // The key is the name of the array's first control, the key ChangingForm(f, ref c)
+            // looks up.
+            LanguageText.Add(new LanguageRowStruct(c[0].Name, c[0].Text));
         }
 
         /// <summary>
@@ -500,9 +500,9 @@ namespace CalriVia.IniFileName
         /// <param name="c"></param>
         public void ChangingForm(Form f, ref Control[] c)
         {
-            // Looks up the row under the array's ToString text, the same key InitFromForm(f, ref
+            // Looks up the row under the first control's name, the same key InitFromForm(f, ref
             // c) stored.
-            c[0].Text = this[c.ToString()];
+            c[0].Text = this[c[0].Name];
         }
 
         /// <summary>
@@ -735,8 +735,7 @@ namespace CalriVia.IniFileName
             /// </summary>
             public override string ToString()
             {
-                // Shows the alternate text only when it is non-empty, which differs from Value,
-                // where an empty alternate still wins over the default.
+                // Shows the alternate text only when it is non-empty, as Value does.
                 if (alternate != null && alternate.Length > 0)
                 {
                     return key + "." + alternate;
@@ -787,9 +786,8 @@ namespace CalriVia.IniFileName
             {
                 get
                 {
-                    // An empty alternate still counts as present here; only null falls back to the
-                    // default.
-                    if (alternate != null)
+                    // An empty or null alternate falls back to the default.
+                    if (alternate != null && alternate.Length > 0)
                     {
                         return alternate;
                     }

@@ -95,13 +95,19 @@ namespace CalriVia.IniFileName
                     {
                         CheckBox tb = (CheckBox)sc[0];
 
-                        tb.Checked = IniFile.ReadBoolean(form, key, tb.Checked);
+                        // Saving stores the caption, so the caption is what is read back.
+                        tb.Text = IniFile.ReadString(form, key, tb.Text);
                     }
                     else if (key.IndexOf("radioButton") >= 0)
                     {
                         RadioButton tb = (RadioButton)sc[0];
 
-                        tb.Checked = IniFile.ReadBoolean(form, key, tb.Checked);
+                        tb.Text = IniFile.ReadString(form, key, tb.Text);
+                    }
+                    else
+                    {
+                        // Labels, group boxes, tab pages and buttons get their saved captions.
+                        sc[0].Text = IniFile.ReadString(form, key, sc[0].Text);
                     }
                 }
             }

@@ -690,7 +690,7 @@ namespace CalriVia.SeqSender
                 case "DATE":
                     return (DateTime.Now.Date).ToString();
                 case "TIME":
-                    return (DateTime.Now.ToLocalTime()).ToString();
+                    return (DateTime.Now.ToLocalTime()).ToLongTimeString();
                 case "START_SUM":
                     // Remembers the current length of the output s as the start of the checksummed
                     // part; this is set only here.
@@ -1015,15 +1015,15 @@ namespace CalriVia.SeqSender
                     }
                     else if (ch == '*')
                     {
+                        char last = '\x0';
                         while ((ch = GetChar()) != 0)
                         {
-                            char next = GetChar();
-                            // Ends at the first '*' or '/' and reads two characters per turn, so
-                            // the characters that close the comment depend on pairing.
-                            if (ch == '*' || next == '/') break;
+                            // Ends at the first '*' directly followed by '/'.
+                            if (last == '*' && ch == '/') break;
+                            last = ch;
                         }
                     }
-                    else break;
+                    else { RestoreChar(); ch = '/'; break; }   // dzielenie: znak po '/' czytany ponownie
                 }
                 else break;
             } while (true);
