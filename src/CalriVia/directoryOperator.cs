@@ -84,6 +84,11 @@ namespace CalriVia
 			}
 			set  
 			{
+				// A new search starts from empty results; SeekFiles gets them from Clear.
+				filesArray.Clear();
+				size = 0;
+				files = 0;
+				folders = 0;
 				directoryPath = value;
 				SeekFilesDoing();
 			}
@@ -147,11 +152,7 @@ namespace CalriVia
 
 		private int SeekFilesDoing()
 		{
-			// Each search starts from empty results, and goes no deeper than Level.
-			filesArray.Clear();
-			size = 0;
-			files = 0;
-			folders = 0;
+			// The search goes no deeper than Level.
 			RecurseDirectory(directoryPath, level);
 			return (this.files);
 		}
