@@ -24,7 +24,7 @@ namespace CalriVia{
 		private int hValue;
 		static char floatSep = '.';
 		#endregion
-		#region CONVERT_BURGER
+		#region TYPE_CONVERT
 		public static T From(char o){
 			return (T)Convert.ChangeType(o,typeof(T));
 		}
@@ -50,7 +50,7 @@ namespace CalriVia{
 			return (uint)Convert.ChangeType(o,typeof(uint));
 			}
 		#endregion
-		#region DATA_CONVERTION_BURGER
+		#region DATA_CONVERTION
 		public byte[] ToByte(){
 			if(typeof(T).Equals(typeof(byte))){
 				byte[] sp= new byte[bufIndex];
@@ -622,7 +622,7 @@ namespace CalriVia{
 		#endregion
 
 		#region APPEND
-		#region PUT_BURGER
+		#region PUT
 		private void PutByteT(T c){
 			// Growth is checked before every single-element write, and it keeps at least one slot
 			// free beyond the data, which ToHex and FromHex rely on for their terminator.
@@ -851,7 +851,7 @@ namespace CalriVia{
 			return Exchange(s,d,0);
 		}
 		#endregion
-		#region FRONT_RUN
+		#region FRONT
 		public bool Front(T b){
 			return InsertT(0,b);
 		}
@@ -1153,7 +1153,7 @@ namespace CalriVia{
 			return Seek(ref key,start);
 		}
 		#endregion
-		#region OFFENSIVE_LOGIC
+		#region TEXT_LOGIC
 		public void CrLf(){
 			PutByteT(CR);
 			PutByteT(LF);
@@ -1708,7 +1708,7 @@ namespace CalriVia{
 			return h ;
 		}
 		#endregion
-		#region HAS_OPERATOR
+		#region OPERATOR
 		/// <summary>
 		/// 合成用
 		/// </summary>
