@@ -179,7 +179,7 @@ namespace Labor_programmer
 
 
             Byte[] tablica = new Byte[256];
-            UInt32 dlTrafcone = 0;
+            UInt32 quantity = 0;
 
             String
                 s = textBox1.Text;
@@ -212,15 +212,15 @@ namespace Labor_programmer
             // first. "No device" is reported only when the third pass receives nothing.
             for(int test=0;test<3; ++test)
             {
-                dlTrafcone = 0;
+                quantity = 0;
                 Port.ClearAll();
                 Port.Write(bufBCD.Bytes);
                 Port.WaitToEndWrite(bufBCD.Length);
-                // Waits up to 200 for the reply. dlTrafcone is the number of bytes actually read
+                // Waits up to 200 for the reply. quantity is the number of bytes actually read
                 // into the 256-byte table.
-                Port.Read(ref tablica, out dlTrafcone, 200);
-                if (dlTrafcone > 0) break;
-                if (dlTrafcone == 0 && test == 2)
+                Port.Read(ref tablica, out quantity, 200);
+                if (quantity > 0) break;
+                if (quantity == 0 && test == 2)
                 {
                     this.Message(Language["noDevice"] + " " + Port.ToString());
                     return false;
@@ -230,7 +230,7 @@ namespace Labor_programmer
             bufBCD.Clear();
             // Only the received bytes are copied, so the CRC check covers the reply and not
             // leftover bytes in the table.
-            bufBCD.PutStruct(ref tablica, (int)dlTrafcone);
+            bufBCD.PutStruct(ref tablica, (int)quantity);
 
             if (!bufBCD.VerifyCrc16())
             {

@@ -143,7 +143,7 @@ namespace CalriVia.FastComClass
         private static extern bool ClearCommError([In] IntPtr hFile, [Optional] out uint lpErrors, [Optional] out COMSTAT lpStat);
         //used to clear system errians back order
 
-        private nint header;
+        private nint handle;
         private bool comOpenFlag = false;
 
         private uint actRdTimeout = 1;	
@@ -230,12 +230,12 @@ namespace CalriVia.FastComClass
         {
             uint e = 0x68;
             COMSTAT c;
-            ClearCommError(header, out e, out c);
-            PurgeComm(header, (PURGE_RXABORT | PURGE_RXCLEAR | PURGE_TXABORT | PURGE_TXCLEAR)); //clear COM buffors structures
-            EscapeCommFunction(header, ExtendedFunctions.CLRBREAK);
-            EscapeCommFunction(header, ExtendedFunctions.CLRDTR);   //Clears the DTR (data-terminal-ready) signal.
-            EscapeCommFunction(header, ExtendedFunctions.CLRRTS);     // Clears the RTS (request-to-send) signal, only ::SetCommConfig
-            EscapeCommFunction(header, ExtendedFunctions.SETXON);  //XON sign
+            ClearCommError(handle, out e, out c);
+            PurgeComm(handle, (PURGE_RXABORT | PURGE_RXCLEAR | PURGE_TXABORT | PURGE_TXCLEAR)); //clear COM buffors structures
+            EscapeCommFunction(handle, ExtendedFunctions.CLRBREAK);
+            EscapeCommFunction(handle, ExtendedFunctions.CLRDTR);   //Clears the DTR (data-terminal-ready) signal.
+            EscapeCommFunction(handle, ExtendedFunctions.CLRRTS);     // Clears the RTS (request-to-send) signal, only ::SetCommConfig
+            EscapeCommFunction(handle, ExtendedFunctions.SETXON);  //XON sign
         }
        
         /// <summary>
@@ -246,7 +246,7 @@ namespace CalriVia.FastComClass
         {
             if (comOpenFlag)
             {
-                if(header == IntPtr.Zero)
+                if(handle == IntPtr.Zero)
                 {
                     comOpenFlag = false;
                 }
@@ -433,16 +433,16 @@ namespace CalriVia.FastComClass
             else name = comName;
             try
             {
-                header = CreateFile(name, FileAccess.ReadWrite, FileShare.ReadWrite, IntPtr.Zero, FileMode.Open, FileAttributes.Archive, IntPtr.Zero);
+                handle = CreateFile(name, FileAccess.ReadWrite, FileShare.ReadWrite, IntPtr.Zero, FileMode.Open, FileAttributes.Archive, IntPtr.Zero);
             }
             catch (Exception)
             {
-                header = IntPtr.Zero;
+                handle = IntPtr.Zero;
             }
             // CreateFile reports failure as INVALID_HANDLE_VALUE (-1). Mapping it to zero lets the
             // single zero test below cover both a failed call and a thrown exception.
-            if ((int)header == (-1)) header = IntPtr.Zero; //unknown about effect and error state of header, but this test must be gennerated stable result
-            if (header == IntPtr.Zero)
+            if ((int)handle == (-1)) handle = IntPtr.Zero; //unknown about effect and error state of handle, but this test must be gennerated stable result
+            if (handle == IntPtr.Zero)
             {
                 if (logFlag) Log.Append(Language["cannotOpen"] + " " + comName.ToString() + "\r\n");
                 throw new NullReferenceException("\r\n" + Language["system"]);
@@ -452,7 +452,7 @@ namespace CalriVia.FastComClass
             comOpenFlag = true;
             //set up queues lengths
             bufErrorCode = 0;
-            if (!SetupComm(header, 30000, 30000))
+            if (!SetupComm(handle, 30000, 30000))
             {
                 bufErrorCode = Marshal.GetLastWin32Error();
             }
@@ -462,7 +462,7 @@ namespace CalriVia.FastComClass
             dcb.DCBLength = (uint)Marshal.SizeOf(dcb);
             // Only runs when the current state can be read, so every field not set here keeps the
             // driver's value. Flow control by lines and by XON/XOFF is switched off.
-            if (GetCommState(header, ref dcb)) //set default state
+            if (GetCommState(handle, ref dcb)) //set default state
             {
                 dcb.Binary = true;
                 dcb.BaudRate = baudRate;
@@ -488,7 +488,7 @@ namespace CalriVia.FastComClass
                 dcb.ErrorChar = 0;
                 dcb.Null = false;                             /* no ignore character NULL */
                 dcb.EofChar = 0;
-                SetCommState(header, ref dcb);                /* set port to above values */
+                SetCommState(handle, ref dcb);                /* set port to above values */
             }
             // With a 3 ms interval timeout, a read ends once the line goes quiet between bytes, or
             // when the total limit of one ms per byte plus actRdTimeout runs out.
@@ -499,7 +499,7 @@ namespace CalriVia.FastComClass
             timeouts.ReadTotalTimeoutConstant = actRdTimeout;           //reading maximal time
             timeouts.WriteTotalTimeoutMultiplier = 1;
             timeouts.WriteTotalTimeoutConstant = 2000;
-            SetCommTimeouts(header, ref timeouts);
+            SetCommTimeouts(handle, ref timeouts);
 
             // This is the time in ms for four characters of about 10 bits each (4 × 10 × 1000 /
             // baud). At 9600 baud it is 4 ms. At 115200 it truncates to 0 and is raised to 2.
@@ -508,10 +508,10 @@ namespace CalriVia.FastComClass
             ClearAll();
             if (logFlag) Log.Append(Language["opened"] + " " + comNumber.ToString() + "\r\n");
             uint ev_mask = 0;
-            GetCommMask(header, out ev_mask);
+            GetCommMask(handle, out ev_mask);
             // Only TXEMPTY is watched, so WaitCommEvent in WritePortion and WriteSlow returns once
             // the output buffer has drained.
-            SetCommMask(header, EV_TXEMPTY); /* setup triger conditions */
+            SetCommMask(handle, EV_TXEMPTY); /* setup triger conditions */
             // A short settle pause before the first transfer.
             Wait(10);
             return true;
@@ -523,7 +523,7 @@ namespace CalriVia.FastComClass
             {
                 // A handle that is zero or -1 was never usable, so only the flag is reset and
                 // nothing is closed.
-                if (header == IntPtr.Zero || header == (IntPtr)(-1))
+                if (handle == IntPtr.Zero || handle == (IntPtr)(-1))
                 {
                     comOpenFlag = false;
                     return;
@@ -533,7 +533,7 @@ namespace CalriVia.FastComClass
                 ClearAll();
                 Wait(100);
                 // CloseHandle releases the handle itself; it is no heap block to free.
-                CloseHandle(header);
+                CloseHandle(handle);
                 comOpenFlag = false;
                 if (logFlag) Log.Append(Language["close"] + " " + comName + "\r\n");
             }
@@ -548,7 +548,7 @@ namespace CalriVia.FastComClass
             {
                 COMSTAT stat = new COMSTAT();
                 uint errors = 0x68;
-                ClearCommError(header, out errors, out stat);
+                ClearCommError(handle, out errors, out stat);
                 inQueueLen = stat.cbInQue;
                 outQueueLen = stat.cbOutQue;
             }
@@ -584,8 +584,8 @@ namespace CalriVia.FastComClass
             {
                 if (GetInQueueLen() > 0)
                 {
-                    if (inQueueLen >= sizeOfBuffer) ReadFile(header, lpBuffer, sizeOfBuffer, out numberOfBytesToRead, IntPtr.Zero);
-                    else ReadFile(header, lpBuffer, inQueueLen, out numberOfBytesToRead, IntPtr.Zero);
+                    if (inQueueLen >= sizeOfBuffer) ReadFile(handle, lpBuffer, sizeOfBuffer, out numberOfBytesToRead, IntPtr.Zero);
+                    else ReadFile(handle, lpBuffer, inQueueLen, out numberOfBytesToRead, IntPtr.Zero);
                     return numberOfBytesToRead;
                 }
             }
@@ -597,7 +597,7 @@ namespace CalriVia.FastComClass
             TimeSpan s = TimeSpan.FromMilliseconds(t);
             Thread.Sleep(s);
         }
-        public void WaitPublic(int size) { Wait(size); }
+        public void WaitPublic(int t) { Wait(t); }
         /// <summary>
         /// Same as above, with the buffer length as the upper bound.
         /// </summary>
@@ -608,8 +608,8 @@ namespace CalriVia.FastComClass
             {
                 if (GetInQueueLen() > 0)
                 {
-                    if (inQueueLen >= buf.Length) ReadFile(header, buf, (uint)buf.Length, out numberOfBytesToRead, IntPtr.Zero);
-                    else ReadFile(header, buf, inQueueLen, out numberOfBytesToRead, IntPtr.Zero);
+                    if (inQueueLen >= buf.Length) ReadFile(handle, buf, (uint)buf.Length, out numberOfBytesToRead, IntPtr.Zero);
+                    else ReadFile(handle, buf, inQueueLen, out numberOfBytesToRead, IntPtr.Zero);
                     return numberOfBytesToRead;
                 }
             }
@@ -623,7 +623,7 @@ namespace CalriVia.FastComClass
         private bool FWrite(ref byte[] lpBuffer, uint sizeOfBuffer, out uint number)
         {
             number = 0;
-            WriteFile(header, lpBuffer, sizeOfBuffer, out number, IntPtr.Zero);
+            WriteFile(handle, lpBuffer, sizeOfBuffer, out number, IntPtr.Zero);
             return (sizeOfBuffer == number);
         }
         /// <summary>
@@ -701,7 +701,7 @@ namespace CalriVia.FastComClass
                 readPoint += (int)ready;
                 // Waits for TXEMPTY (the only event enabled by Open) before the next part, so
                 // parts never queue behind each other.
-                if (returnFlag) WaitCommEvent(header, out sendingStatus, IntPtr.Zero); //event is set - ready to next
+                if (returnFlag) WaitCommEvent(handle, out sendingStatus, IntPtr.Zero); //event is set - ready to next
                 Wait(1);
             }
             // The small-size path returns earlier, so only chunked sends are logged here.
@@ -738,7 +738,7 @@ namespace CalriVia.FastComClass
                     return false;
                 }
                 read += ready;
-                WaitCommEvent(header, out sendingStatus, IntPtr.Zero); //event is set - ready to next
+                WaitCommEvent(handle, out sendingStatus, IntPtr.Zero); //event is set - ready to next
                 Wait(interval);
             }
             if (logFlag && sendingLogFlag) Logging(Language["sent"] + ":", ref lpBuffer, size, wayLogFlag);
@@ -818,7 +818,7 @@ namespace CalriVia.FastComClass
                 if (GetInQueueLen() > 0)
                 {
                     buf = new byte[inQueueLen];
-                    ReadFile(header, buf, inQueueLen, out quantOfReceive, IntPtr.Zero);
+                    ReadFile(handle, buf, inQueueLen, out quantOfReceive, IntPtr.Zero);
                     if (quantOfReceive > 0)
                     {
                         if (logFlag && receivingLogFlag) Logging(Language["received"] + ":", ref buf, (int)quantOfReceive, wayLogFlag);

@@ -75,7 +75,7 @@ namespace CalriVia.IniFileName
             return num;
         }
 
-        public void CLear()
+        public void Clear()
         {
             LanguageText.Clear();
         }
@@ -574,7 +574,7 @@ namespace CalriVia.IniFileName
             // list order.
             get
             {
-                string limit = "";
+                string text = "";
                 string target = k;
                 int num = 0;
 
@@ -586,12 +586,12 @@ namespace CalriVia.IniFileName
                         {
                             // alternateFlag picks the translated text over the default for every
                             // part of the value.
-                            limit = (alternateFlag ? l.Value : l.defa);
+                            text = (alternateFlag ? l.Value : l.defa);
                             k += "$";
                         }
                         else
                         {
-                            limit += "\r\n" + (alternateFlag ? l.Value : l.defa);
+                            text += "\r\n" + (alternateFlag ? l.Value : l.defa);
                         }
 
                         num++;
@@ -599,19 +599,19 @@ namespace CalriVia.IniFileName
                     }
                 }
 
-                // With no match limit stays empty, so the else branch is never reached and "no
+                // With no match text stays empty, so the else branch is never reached and "no
                 // element" is returned.
                 if (num > 0)
                 {
-                    return limit;
+                    return text;
                 }
-                else if (limit.Length == 0)
+                else if (text.Length == 0)
                 {
                     return "no element";
                 }
                 else
                 {
-                    return limit;
+                    return text;
                 }
             }
 

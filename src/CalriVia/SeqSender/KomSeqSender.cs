@@ -84,7 +84,7 @@ namespace CalriVia.SeqSender
         {   // Wczytywanie dane znaku w postaci zwykłej i cofnięcia
 
             const int NONE = 0;
-            const int COMMA = 1;
+            const int LINE_COMMENT = 1;
             const int COMMENTS = 2;
             int mode = NONE;
 
@@ -105,9 +105,9 @@ namespace CalriVia.SeqSender
 
                 if (ch == '\r' || ch == '\n')
                 {
-                    if (mode == COMMA) mode = NONE;
+                    if (mode == LINE_COMMENT) mode = NONE;
                 }
-                else if (mode != COMMA)
+                else if (mode != LINE_COMMENT)
                 {
                     if (mode == COMMENTS)
                     {
@@ -120,7 +120,7 @@ namespace CalriVia.SeqSender
                     }
                     else if (ch == '/' && this[index] == '/')
                     {
-                        mode = COMMA; index++;
+                        mode = LINE_COMMENT; index++;
                     }
                     else if (ch == '/' && this[index] == '*')
                     {
