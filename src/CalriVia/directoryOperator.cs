@@ -73,7 +73,7 @@ namespace CalriVia
 			size = 0;
 			files = 0;
 			folders = 0;
-			level = directoryOperator.MAX_ALTERNATE;
+			level = 14;
 		}
 
 		public string Value

@@ -880,7 +880,7 @@ namespace CalriVia.FastComClass
             while (timeout > 0)
             {
                 read = 0;
-                FRead(ref stream, EV_BREAK, out read);
+                FRead(ref stream, 64, out read);
                 if (read > 0)
                 {
                     // Stops copying when buf is full. The rest of that chunk is dropped.
@@ -958,7 +958,7 @@ namespace CalriVia.FastComClass
             while (timeout > 0)
             {
                 read = 0;
-                if (FRead(ref stream, EV_BREAK, out read) != 0 && read > 0)
+                if (FRead(ref stream, 64, out read) != 0 && read > 0)
                 {
                     for (i = 0; (i < read) && (buf.Length > bufQuantity); buf[bufQuantity++] = stream[i++]) ;
                     timeout = waitTimeCopy;

@@ -28,7 +28,7 @@ namespace CalriVia.IniFileName
 
         public struct IniFileElement
         {
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = MAX_PATH)]
             public string Key;
         }
 
@@ -152,7 +152,7 @@ namespace CalriVia.IniFileName
                 //バッファを空っぽにしてファイルを読む。
                 this.ClearValue();	//値をクリアする。
                 this.buf.Clear();		//まず、バッファを空っぽにする
-                this.buf.ReadFromFile(fileName, 4);
+                this.buf.ReadFromFile(fileName, StringConverter.auto);
             }
             // A last row without a line break gets one, so a section or key added after it starts
             // a row of its own.
