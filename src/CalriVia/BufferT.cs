@@ -265,7 +265,7 @@ namespace CalriVia{
 						continue;
 						}
 				}
-				if(!isxdigit((int)c))
+				if(!isxdigit(c))
 					return false;
 			}
 			return true;
@@ -339,8 +339,8 @@ namespace CalriVia{
 			if(s[i]=='['){
 				if(s.Length- i>4){
  					if(s[i+4]==']' && s[i+1]=='x'
-						&& isxdigit((int)s[i+2])
-						&& isxdigit((int)s[i+3])){
+						&& isxdigit(s[i+2])
+						&& isxdigit(s[i+3])){
 
 						// Handles the "[xHH]" form that ToPrint produces and consumes it from the
 						// string. Example: "[x41]" gives 0x41.
@@ -349,10 +349,10 @@ namespace CalriVia{
 						return result;
 					}
 					else if(( s.Length - i)>6 && s[i+6]==']' && s[i+1]=='x'	
-						&& isxdigit((int)s[i+2])
-						&& isxdigit((int)s[i+3])
-						&& isxdigit((int)s[i+4])
-						&& isxdigit((int)s[i+5])){
+						&& isxdigit(s[i+2])
+						&& isxdigit(s[i+3])
+						&& isxdigit(s[i+4])
+						&& isxdigit(s[i+5])){
 
 						// Handles the four-digit form "[xHHHH]". Example: "[x1234]" gives 0x1234.
 						result = (fromHex(s[i+2])<<12)|(fromHex(s[i+3])<<8)
@@ -372,9 +372,9 @@ namespace CalriVia{
 
 
 				c=s[i];
-				if(isxdigit((int)c)){
+				if(isxdigit(c)){
 					result <<=4;
-					result |= fromHex((int)c);
+					result |= fromHex(c);
 				}
 				else if((c=='x'||c=='X')&&(!xf)){
 					// A single 'x' is skipped while only zeros have been read, so "0x1F" parses as
@@ -414,9 +414,9 @@ namespace CalriVia{
 			if(c>='0' && c <= '9')
 				return (byte)(c-0x30);
 			else if(c>='A' && c <= 'F')
-				return (byte)((c-(byte)0x41)+10);
+				return (byte)((c-0x41)+10);
 			else if(c>='a' && c <= 'f')
-				return (byte)((c-(byte)0x61)+10);
+				return (byte)((c-0x61)+10);
 			return 0;
 		}
         public static byte fromHex(int c)
@@ -1621,7 +1621,7 @@ namespace CalriVia{
 		public bool VerifyBcc(short begin){
 			// The checksum covers begin through the next-to-last byte, starting from 0xff as
 			// PutBcc does. On a match the trailing checksum byte is dropped and zeroed.
-			BCC<T> bc = new BCC<T>(ref buf,From( 0xff),(int)begin,bufIndex-2);
+			BCC<T> bc = new BCC<T>(ref buf,From( 0xff),begin,bufIndex-2);
 			if(toInt32(buf[bufIndex-1])== toInt32(bc.result)){
 				bufIndex--;
 				buf[bufIndex]=ZERO;
@@ -1691,12 +1691,12 @@ namespace CalriVia{
 			if(obj== null)
 				return false;
 			BufferT<T> bp =obj as BufferT<T>;
-			if((BufferT<T>)bp ==null)
+			if(bp ==null)
 				return false;
 			return Compare(ref bp);
 		}
 		public bool Equals(BufferT<T> second){
-			if((BufferT<T>)second ==null)
+			if(second ==null)
 				return false;
 			return Compare(ref second);
 		}

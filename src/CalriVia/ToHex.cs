@@ -377,7 +377,7 @@ namespace CalriVia {
             for ( int i = 0; i < len; i++ ) {
                 buffer[ k++ ] = '[';
                 buffer[ k++ ] = 'x';
-                buffer[ k++ ] = hex( (ushort)(s[ i ] >> 4 ) ) ;
+                buffer[ k++ ] = hex( s[ i ] >> 4 ) ;
                 buffer[ k++ ] = hex( s[ i ] ) ;
                 buffer[ k++ ] = ']';
             }
@@ -390,7 +390,7 @@ namespace CalriVia {
                 for ( int i = 0; i < s.Length; i++ ) {
                     buffer[ k++ ] = '[';
                     buffer[ k++ ] = 'x';
-                    buffer[ k++ ] = hex( (ushort)(s[ i ] >> 4 ) ) ;
+                    buffer[ k++ ] = hex( s[ i ] >> 4 ) ;
                     buffer[ k++ ] = hex( s[ i ] ) ;
                     buffer[ k++ ] = ']';
                 }
@@ -418,12 +418,12 @@ namespace CalriVia {
         }
         private int   hex( int c ) {
             if ( ( c >= '0' ) && ( c <= '9' ) )
-                return (byte)( c - '0' );
+                return c - '0';
             if ( ( c >= 'A' ) && ( c <= 'F' ) )
-                return (byte)( 10 + c - 'A' );
+                return 10 + c - 'A';
             if ( ( c >= 'a' ) && ( c <= 'f' ) )
-                return (byte)( 10 + c - 'a' );
-            return (byte)0;
+                return 10 + c - 'a';
+            return 0;
         }
         private void Convert( ref byte[] s, int length ) {
             // The output never exceeds the input length, because each 5-byte mark becomes a single

@@ -195,7 +195,7 @@ namespace Labor_programmer
 
             // A value that cannot be parsed, is zero or negative, or is above 255 is replaced by
             // 127, and the box is rewritten so the user sees the address actually used.
-            address = (int)BufferT<char>.ToInteger(ref s);
+            address = BufferT<char>.ToInteger(ref s);
 
             if (address <= 0 || address > 255)
             {
@@ -728,7 +728,7 @@ namespace Labor_programmer
             // menu item was built.
             string s = q.Name.Substring(8);
 
-            int i = (int)BufferT<char>.ToInteger(s);
+            int i = BufferT<char>.ToInteger(s);
 
             // The index is checked against dir before use, so a name that does not parse to a
             // valid index does nothing.

@@ -369,7 +369,7 @@ namespace CalriVia.FastComClass
             {
                 comNumber = num;
                 comName = @"COM" + comNumber.ToString();
-                comDescribe = (string)comName.Clone();
+                comDescribe = comName;
                 if (logFlag) Log.SetPrecede(comName);
                 return true; //set correctly
             }
