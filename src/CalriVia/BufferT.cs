@@ -501,9 +501,8 @@ namespace CalriVia{
 			bufIndex = b.bufIndex;
 		}
 		public BufferT(string s){
-			Type i = typeof(T);
 			Init();		
-			if(i.Equals(typeof(byte))){
+			if(typeof(T).Equals(typeof(byte))){
 				ByteConverter bp = new ByteConverter(ref s);
 				buf = new T[bp.size];
 				for(int j =0 ; j < bp.size ;j++)
@@ -552,9 +551,8 @@ namespace CalriVia{
             hashCode = buf.GetHashCode() + 1;
 		}
 		public BufferT(string s,bool cflf){
-			Type i = typeof(T);
 			Init();		
-			if(i.Equals(typeof(byte))){
+			if(typeof(T).Equals(typeof(byte))){
 				ByteConverter bp = new ByteConverter(ref s,cflf);
 				buf = new T[bp.size];
 				for(int j =0 ; j < bp.size ;j++)
@@ -668,9 +666,8 @@ namespace CalriVia{
 			hashCode += c;
 		}
 		public void PutByte(char c){
-			Type i = typeof(T);
 			ConvertInit();
-			PutByteT((T)((IConvertible)(c)).ToType(i,null));
+			PutByteT((T)((IConvertible)(c)).ToType(typeof(T),null));
 		}
 
 		public void PutHexB(int c){
@@ -1173,8 +1170,7 @@ namespace CalriVia{
 		#endregion
 		#region APPEND_FUNCTION
 		public void Append(ref string s){
-			Type i = typeof(T);
-			if(i.Equals(typeof(byte))){
+			if(typeof(T).Equals(typeof(byte))){
 				ByteConverter dp = new ByteConverter(ref s);
 				for(int j=0; j <dp.size; j++)
 					PutByte(dp.result[j]);
@@ -1205,8 +1201,7 @@ namespace CalriVia{
 			}
 		}
 		public void Append(ref byte[] b ,int size){
-			Type i = typeof(T);
-			if(i.Equals(typeof(byte))){
+			if(typeof(T).Equals(typeof(byte))){
 				SetFreeArea(size);
 				hashCode += b.GetHashCode();
 				int j=0;
@@ -1222,8 +1217,7 @@ namespace CalriVia{
 			}
 		}
 		public void Append(ref byte[] b ,int size,int codePage){
-			Type i = typeof(T);
-			if(i.Equals(typeof(byte))){
+			if(typeof(T).Equals(typeof(byte))){
 				SetFreeArea(size);
 				hashCode += b.GetHashCode();
 				int j=0;
@@ -1303,13 +1297,11 @@ namespace CalriVia{
 		}
 		public int WriteToFile(string name){
 			byte[] fdata= this.ToByte();
-			int result = fileOperator.WriteToFile(name,ref fdata);
-			return result;
+			return fileOperator.WriteToFile(name,ref fdata);
 		}
 		public long AppendToFile(string name){
 			byte[] fdata= this.ToByte();
-			long result = fileOperator.AppendToFile(name,ref fdata);
-			return result;
+			return fileOperator.AppendToFile(name,ref fdata);
 		}
 		#endregion
 		#region DATE_SERVICE

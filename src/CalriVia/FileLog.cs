@@ -79,8 +79,7 @@ namespace CalriVia
             if (timeFlag)
             {
                 var tt = System.DateTime.Now;
-                var ms = new UTF8Encoding(true);
-                tc = ms.GetBytes(tt.Hour.ToString("D2") + ":" + tt.Minute.ToString("D2") + ":" + tt.Second.ToString("D2") + ":" + tt.Millisecond.ToString("D3") + " ");
+                tc = new UTF8Encoding(true).GetBytes(tt.Hour.ToString("D2") + ":" + tt.Minute.ToString("D2") + ":" + tt.Second.ToString("D2") + ":" + tt.Millisecond.ToString("D3") + " ");
                 file.Write(tc, 0, tc.Length);
             }
             file.Write(s, 0, s.Length);

@@ -86,14 +86,13 @@ namespace CalriVia {
             return new string( c );
         }
         public static string Hex( ref T[] t, int size ) {
-            Type tp = typeof( T );
             if ( size < 0 )
                 size = t.Length;
             if ( size == 0 ) {
                 return "";
             }
             int i, j;
-            if ( tp.Equals( typeof( byte ) ) ) {
+            if ( typeof( T ).Equals( typeof( byte ) ) ) {
                 // Each byte takes 2 digits, with single spaces between bytes, so the output is
                 // 3*size-1 chars. For example, {0x0A,0xFF} gives "0A FF".
                 char[] c = new char[ 3 * size - 1 ];

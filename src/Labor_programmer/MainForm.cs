@@ -166,9 +166,7 @@ namespace Labor_programmer
         private bool
             MessageOkNo(string s)
         {
-            MessageBoxButtons Buttons = MessageBoxButtons.YesNo;
-
-            return (DialogResult.Yes == MessageBox.Show(s, this.Text, Buttons));
+            return (DialogResult.Yes == MessageBox.Show(s, this.Text, MessageBoxButtons.YesNo));
 
         }
 
@@ -540,9 +538,7 @@ namespace Labor_programmer
         private void
             Message(string s)
         {
-            MessageBoxButtons Buttons = MessageBoxButtons.OK;
-
-            MessageBox.Show(s, this.Text, Buttons);
+            MessageBox.Show(s, this.Text, MessageBoxButtons.OK);
         }
 
         private void

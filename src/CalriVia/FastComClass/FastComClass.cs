@@ -594,8 +594,7 @@ namespace CalriVia.FastComClass
 
         public static void Wait(int t)
         {
-            TimeSpan s = TimeSpan.FromMilliseconds(t);
-            Thread.Sleep(s);
+            Thread.Sleep(TimeSpan.FromMilliseconds(t));
         }
         public void WaitPublic(int t) { Wait(t); }
         /// <summary>

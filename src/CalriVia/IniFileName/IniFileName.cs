@@ -760,9 +760,7 @@ namespace CalriVia.IniFileName
         //指定されたセクションの識別子を読み込んだ値、または有効な値を書き込む
         public bool Write(string Section, string Ident, bool Value)
         {
-            string s;
-            s = Value ? "true" : "false";
-            return this.Write(Section, Ident, s);
+            return this.Write(Section, Ident, Value ? "true" : "false");
         }
 
         //ファイル名の設定・取得を行う

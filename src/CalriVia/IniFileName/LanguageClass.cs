@@ -157,8 +157,6 @@ namespace CalriVia.IniFileName
         /// </summary>
         public void AlternateClear()
         {
-            int num = 0;
-
             // LanguageRowStruct is a value type, so a row must be taken out, changed and put back
             // at the same index; editing the copy alone would not touch the list.
             for (int i = 0; i < LanguageText.Count; i++)
@@ -168,7 +166,6 @@ namespace CalriVia.IniFileName
                 LanguageText.Remove(a);
                 a.alternate = "";
                 LanguageText.Insert(i, a);
-                num++;
             }
 
             // After clearing, lookups by name fall back to the default text.
