@@ -6,7 +6,7 @@ namespace CalriVia
     {
         public T result;
         /// <summary>
-        /// 4.1.Bcc(BlockCheckCharacter纵向奇偶校验码)利用异或实现
+        /// Bcc(BlockCheckCharacter纵向奇偶校验码)利用异或实现
         /// 注意：Bcc算法不需逆解!!
         /// </summary>
         /// <param name="buf">数组</param>
