@@ -447,7 +447,7 @@ namespace CalriVia.SeqSender
             get { return argument; }
             set { argument = value; }
         }
-        public order Typer
+        public order Type
         {
             get { return type; }
             set { type = value; }
